@@ -1,0 +1,7 @@
+namespace Ixnezo
+{
+    public static class AppInfo
+    {
+        public static int VersionNumber = 12;
+    }
+}
