@@ -237,10 +237,10 @@ namespace Ixnezo
             public static string AnalyseLoginScreenJavaScriptExpression = "(function() {var lBody=document.getElementsByTagName('html')[0]; return (lBody.innerText.substring(0, 17)=='Error: No Session' || lBody.innerHTML.indexOf('<!--SysLogonHTML-->') >= 0 ? 'RELOAD' : 'NONE'); })();";
             /// <summary>
             /// Returns the text between the action marker and the next "--&gt;", or an empty string
-            /// when no marker exists; 22 is the marker's length, so changing the marker means
+            /// when no marker exists; 20 is the marker's length, so changing the marker means
             /// changing that offset too.
             /// </summary>
-            public static string StandAloneBrowserGetAppActionExpression = "(function() {var lResult=''; var lHTML=document.getElementsByTagName('html')[0].innerHTML; var lPosition=lHTML.indexOf('<!--IxnezoAppAction:');if(lPosition>=0){lResult=lHTML.substring(lPosition+22,lHTML.indexOf('-->',lPosition))} ; return lResult;})();";
+            public static string StandAloneBrowserGetAppActionExpression = "(function() {var lResult=''; var lHTML=document.getElementsByTagName('html')[0].innerHTML; var lPosition=lHTML.indexOf('<!--IxnezoAppAction:');if(lPosition>=0){lResult=lHTML.substring(lPosition+20,lHTML.indexOf('-->',lPosition))} ; return lResult;})();";
         }
 
         public class SystemStrings

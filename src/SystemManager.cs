@@ -34,8 +34,8 @@ namespace Ixnezo
 
         // Server info
         // Server public key in modulus(mod) and exponent(exp)
-        public const string SERVER_PUBKEY_MOD = "qCdWU3ctSnB5pbh6uKDwc7GtUoveTg1Dpyq5zCFCO/cpFFOxLhW8K5S4i5obhbtSHxVtlqofk6CWJMC26S0koEJWHokyCFkZQpWYMmmVIRZ0t0+fll0xWXmNQGy38trTqXT710bGF4Sxx84rKH+R5xPAfxOESeJPA1tMii14w88=";
-        public const string SERVER_PUBKEY_EXP = "AQAB";  // 	65537
+        public static string SERVER_PUBKEY_MOD = "qCdWU3ctSnB5pbh6uKDwc7GtUoveTg1Dpyq5zCFCO/cpFFOxLhW8K5S4i5obhbtSHxVtlqofk6CWJMC26S0koEJWHokyCFkZQpWYMmmVIRZ0t0+fll0xWXmNQGy38trTqXT710bGF4Sxx84rKH+R5xPAfxOESeJPA1tMii14w88=";
+        public static string SERVER_PUBKEY_EXP = "AQAB";  // 	65537
 
         public AppModeEnum AppMode;
 
@@ -239,12 +239,12 @@ namespace Ixnezo
         public static int ServerIDFromURL(ref string pUrl, int pDefaultServerID)
         {
             // ":IXNEZO:1:" wordt gebruikt voor server index of mutation code, de defaultServerID wordt gebruikt als deze onbekend is (0)
-            if (Globals.Left(pUrl,10) == ":IXNEZO:")
+            if (Globals.Left(pUrl,8) == ":IXNEZO:")
             {
-                string lUrl = pUrl.Remove(0, 10);
+                string lUrl = pUrl.Remove(0, 8);
                 int lEnd = lUrl.IndexOf(":", 0, StringComparison.Ordinal);
                 string lServerIDstring = lUrl.Substring(0, lEnd);
-                pUrl = pUrl.Remove(10, lEnd + 1);
+                pUrl = pUrl.Remove(8, lEnd + 1);
                 return Convert.ToInt32(lServerIDstring);
             }
             else

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using Xamarin.Forms;
 using System.Threading;
-using Ixnezo.Helpers;
-using static Ixnezo.Helpers.CryptoHelper;
 using Ixnezo.Interfaces.DependencyService;
 using System.Xml;
 using System.Globalization;
@@ -407,7 +405,7 @@ namespace Ixnezo
             {
 				var lTemp = CardData;
 				//Remove 'IXNEZO:'
-				lTemp = lTemp.Remove(0, 10);
+				lTemp = lTemp.Remove(0, 8);
 
 				//Find first instance of a ':'
 				var index = lTemp.IndexOf(':');
@@ -419,7 +417,7 @@ namespace Ixnezo
 				mServerAddress = await RetrieveServerAdressForID(lServerID, pDeviceID);
 
 				//Remove serverID and ':' from card-data
-				CardData = CardData.Remove(10, index + 1);
+				CardData = CardData.Remove(8, index + 1);
 			}
 
 			string lAdditionalQuerystring = "&OSInfo=" + OSInfo + "&Platform=" + Platform + "&CardNumber=" + CardData + "&Ts=" + DateTime.UtcNow.ToString();
@@ -673,7 +671,7 @@ namespace Ixnezo
                 //DO NOT HANDLE THIS OR YOU DRIVE YOURSELF MAD!!!
             }
 		}
-		private static EncryptionClass mEncryption = new EncryptionClass("<RSA_PUBLIC_KEY_MODULUS>", "AQAB");
+		private static EncryptionClass mEncryption = new EncryptionClass(SystemManager.SERVER_PUBKEY_MOD, SystemManager.SERVER_PUBKEY_EXP);
 
 	}
 }

@@ -10,6 +10,52 @@ namespace Ixnezo.Droid {
 		
 		public partial class Id {
 			
+			public const int CancelButton = 2131231057;
+			
+			public const int ConnectingSpinner = 2131231058;
+			
+			public const int EmailDescription = 2131231059;
+			
+			public const int OpenEmailButton = 2131231060;
+			
+			public const int ShowProfileButton = 2131231061;
+			
+			public const int activity_connector_connecting = 2131231062;
+			
+			public const int bottomTextView = 2131231063;
+			
+			public const int browserLoadScreen = 2131231064;
+			
+			public const int browserLoader = 2131231065;
+			
+			public const int browserOverflowMenu = 2131231066;
+			
+			public const int btnNFC = 2131231067;
+			
+			public const int btnQRCode = 2131231068;
+			
+			public const int connector_btnIxnezo = 2131231069;
+			
+			public const int error_message = 2131231070;
+			
+			public const int infoImage = 2131231071;
+			
+			public const int progressBar = 2131231072;
+			
+			public const int relativeLayout2 = 2131231073;
+			
+			public const int scan_fragment = 2131231074;
+			
+			public const int signOrSeperatorText = 2131231075;
+			
+			public const int texture = 2131231076;
+			
+			public const int topTextView = 2131231077;
+			
+			public const int webview = 2131231078;
+			
+			public const int welcome_message = 2131231079;
+			
 			public const int action0 = 2131230749;
 			
 			public const int actions = 2131230767;
@@ -766,6 +812,24 @@ namespace Ixnezo.Droid {
 		
 		public partial class Layout {
 			
+			public const int activity_browser = 2131427445;
+			
+			public const int activity_connector_checkemail = 2131427446;
+			
+			public const int activity_connector_verification_confirmation = 2131427447;
+			
+			public const int activity_intro = 2131427448;
+			
+			public const int activity_main_tabs = 2131427449;
+			
+			public const int activity_scan = 2131427450;
+			
+			public const int browser_fragment = 2131427451;
+			
+			public const int connector_layout = 2131427452;
+			
+			public const int fragment_camera2_basic = 2131427453;
+			
 			public const int abc_action_bar_title_item = 2131427328;
 			
 			public const int abc_action_bar_up_container = 2131427329;
@@ -1022,6 +1086,8 @@ namespace Ixnezo.Droid {
 		
 		public partial class Mipmap {
 			
+			public const int appicon = 2131558402;
+			
 			public const int ixnezo_logo = 2131558400;
 			
 			public const int Icon = 2131558401;
@@ -1036,6 +1102,8 @@ namespace Ixnezo.Droid {
 		
 		public partial class Raw {
 			
+			public const int CheckIn = 2131623939;
+			
 			public const int BeepConfirmScan = 2131623936;
 			
 			public const int CheckOut = 2131623937;
@@ -1047,6 +1115,18 @@ namespace Ixnezo.Droid {
 			}
 			
 			private Raw() {
+			}
+		}
+		
+		public partial class Style {
+			
+			public const int CursledTheme = 2131755008;
+			
+			static Style() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Style() {
 			}
 		}
 		

@@ -5,6 +5,16 @@ namespace Ixnezo.Droid {
     public partial class Resource {
         public class Drawable {
             
+            public const int menu_card = 2131165559;
+            
+            public const int menu_scan = 2131165560;
+            
+            public const int menu_settings = 2131165561;
+            
+            public const int menu_user = 2131165562;
+            
+            public const int menu_userotational = 2131165563;
+            
             public const int abc_ab_share_pack_mtrl_alpha = 2131165190;
             
             public const int abc_action_bar_item_background_material = 2131165191;

@@ -1,5 +1,4 @@
 using Android.App;
-using Android.App.Job;
 using Android.Content;
 using Android.Gms.Common;
 using Android.OS;

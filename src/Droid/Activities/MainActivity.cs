@@ -49,8 +49,8 @@ namespace Ixnezo.Droid.Activities
 
         private bool settingsOpen = false;
         /// <summary>
-        /// This is set only after a reselect of the profile tab has run OnTabSelected, so it takes
-        /// effect on the next profile selection.
+        /// This is set by a reselect of the profile tab before it runs OnTabSelected, which then
+        /// reloads the profile URL.
         /// </summary>
         private bool mComingFromReselect = false;
 
@@ -237,8 +237,8 @@ namespace Ixnezo.Droid.Activities
                                 webFragment.CloseSettings();
                             }
 
-                            // This flag is set by OnTabReSelected after this call, so the URL
-                            // reload happens on the following profile selection.
+                            // This flag is set by OnTabReSelected before this call, so a
+                            // reselect reloads the URL.
                             if(mComingFromReselect)
                             {
                                 mComingFromReselect = false;
@@ -406,12 +406,12 @@ namespace Ixnezo.Droid.Activities
         public void OnTabReSelected(int position)
         {
             Android.Util.Log.Debug("MainActivity", "Reselected tab: " + position);
-            // Only a profile reselect does anything. It re-runs the selection and then arms the
-            // URL reload.
+            // Only a profile reselect does anything. It arms the URL reload and then re-runs the
+            // selection.
             if (position == PROFILE_TAB_INDEX)
             {
-                OnTabSelected(position);
                 mComingFromReselect = true;
+                OnTabSelected(position);
             }
         }
     }

@@ -103,21 +103,6 @@ namespace Ixnezo.Droid.Fragments
                 Activity.Finish();
             }
 
-            if (logic.AndroidSystemManager.Instance.AppMode == AppModeEnum.EventScanner)
-            {
-                // mEventInfoButtonURL is only read from Arguments later in this method, so on a
-                // fresh fragment it is still empty here and the image stays hidden.
-                if (!string.IsNullOrEmpty(mEventInfoButtonURL))
-                {
-                    eventInfoImage.Visibility = ViewStates.Visible;
-                    eventInfoImage.Click += EventInfoImage_Click;
-                }
-                else
-                    eventInfoImage.Visibility = ViewStates.Invisible;
-            }
-            else
-                eventInfoImage.Visibility = ViewStates.Invisible;
-
             // Arguments are applied only while one of the texts is still empty, so texts set
             // earlier through the setters are kept.
             if (string.IsNullOrEmpty(mBottomText) || string.IsNullOrEmpty(mTopText))
@@ -129,6 +114,19 @@ namespace Ixnezo.Droid.Fragments
 					mEventInfoButtonURL = Arguments.GetString("InfoButtonURL");
 				}
 			}
+
+            if (logic.AndroidSystemManager.Instance.AppMode == AppModeEnum.EventScanner)
+            {
+                if (!string.IsNullOrEmpty(mEventInfoButtonURL))
+                {
+                    eventInfoImage.Visibility = ViewStates.Visible;
+                    eventInfoImage.Click += EventInfoImage_Click;
+                }
+                else
+                    eventInfoImage.Visibility = ViewStates.Invisible;
+            }
+            else
+                eventInfoImage.Visibility = ViewStates.Invisible;
 
 			return mMainView;
 		}

@@ -7,7 +7,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Ixnezo.Droid.Listeners;
-using XamarinShortcutBadger;
 namespace Ixnezo.Droid.Fragments
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using Java.Lang;
-using Java.Lang.Ref;
 
 namespace Ixnezo.Droid.Listeners
 {

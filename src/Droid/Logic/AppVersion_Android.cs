@@ -1,6 +1,8 @@
 using Android.Content.PM;
 using Ixnezo.Interfaces.DependencyService;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Ixnezo.Droid.logic.AppVersion_Android))]
+
 namespace Ixnezo.Droid.logic
 {
     public class AppVersion_Android : IAppVersion
