@@ -50,11 +50,14 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
+        static bool mInitialised;
+
         public static void Init(Android.Content.Context pContext, Android.OS.Bundle pBundle)
         {
-            if (!(Device.PlatformServices is PlatformServices))
+            if (!mInitialised)
             {
                 Device.PlatformServices = new PlatformServices();
+                mInitialised = true;
             }
         }
 
