@@ -427,7 +427,7 @@ namespace Ixnezo
 				if (Globals.GetXMLnodeValue(lWebServiceResult, "/ScannerDevice/ReturnCode", "") == "501")
 				{
 					lCardScannedResult.ReceivedType = "Error";
-					lCardScannedResult.Error = Strings.ErrorMessages.CardScanErrorMessage;
+					lCardScannedResult.Message = Strings.ErrorMessages.CardScanErrorMessage;
 					lCardScannedResult.Duration = 5000;
 					return lCardScannedResult;
 				}

@@ -468,6 +468,8 @@ namespace Android.StandIn
 
         // ** Permissions ** //
 
+        public bool AsksPermission => mPermissionRequest != null;
+
         public bool IsGranted(string pPermission) { lock (mGranted) return mGranted.Contains(pPermission); }
 
         public void RequestPermissions(Activity pActivity, string[] pPermissions, int pRequestCode)
