@@ -1,0 +1,152 @@
+using System.Linq;
+using Ixnezo.Interfaces.DependencyService;
+using Xunit;
+
+namespace Ixnezo.Tests
+{
+    public class CallTests : PhoneTest
+    {
+        public CallTests(PhoneFixture pFixture) : base(pFixture) { }
+
+        void Connect() => Assert.NotNull(WebService.Instance.RetrieveServerAdressForID(0, DeviceId).Result);
+
+        // Job 23: the lookup and the requests after it go encrypted, and both sides read each other.
+        [Fact]
+        public void ServerTrafficIsEncryptedBothWays()
+        {
+            var lAddress = WebService.Instance.RetrieveServerAdressForID(10, DeviceId).Result;
+            Assert.Equal(Server.BaseUrl, lAddress.Address());
+            Assert.Equal("dba41ecccc3fc1626e53a130", lAddress.Key());
+            Assert.True(lAddress.Encryption.UseEncryption());
+
+            var lResult = WebService.Instance.CheckDeviceRegistered(DeviceId, "10", "Android", "Phone", true, true, "push-1").Result;
+            Assert.Equal(DeviceRegisteredType.Uninitialised, lResult.DeviceMode);
+            Assert.Equal("push-1", ServerDevice.PushId);
+            Assert.Contains(Server.Lines, l => l.Contains("GetServerBaseURL (encrypted)"));
+            Assert.Contains(Server.Lines, l => l.Contains("CheckDeviceRegistered device") && l.EndsWith("(encrypted)"));
+        }
+
+        // Job 19: settings and card calls of SystemManager and AndroidSystemManager.
+        [Fact]
+        public void SettingsAndCardCalls()
+        {
+            Connect();
+            Assert.True(App.SendNotificationSettingToServer(false).Result);
+            Assert.Equal("0", ServerDevice.NotificationSetting);
+            Assert.True(App.SendAppBadgeSettingToServer(false, true).Result);
+            Assert.Equal("1", ServerDevice.AppBadgeSetting);
+
+            App.SetAppBadge(3);
+            App.ClearAppBadge();
+            Assert.Equal(new[] { "Badge: 3", "Badge: none" }, Phone.Lines.Where(l => l.StartsWith("Badge")));
+
+            Assert.True(App.SendFeedback(4).Result);
+            Assert.Equal(new[] { 4 }, ServerDevice.FeedbackScores);
+            App.SetFeedbackSent(true);
+            Assert.True(App.FeedbackHasBeenSent());
+
+            ServerDevice.Mode = "Personal";
+            ServerDevice.Card = Anna;
+            App.SetProfileURLWithoutConnecting(App.CreateCardProfileURLfromGUID(Anna));
+            Assert.StartsWith(Server.BaseUrl + "/PolarServer.asp?Screen=GetBlobScript&Script=vCard&", App.GetDigiCardURL());
+            Assert.EndsWith("&type=Digicard", App.GetDigiCardURL());
+            Assert.Contains("Script=PassportSettings&WebServiceRequest=1&T=OrganisationPersonRelationship&G=" + Anna, App.GetPassportSettingsURL());
+
+            Assert.True(App.DisonnectEmployeeFromPhone(DeviceId, "10", "Android").Result);
+            Assert.Equal("Uninitialised", ServerDevice.Mode);
+            Assert.Equal("", App.GetDigiCardURL());
+            Assert.True(App.GetNotificationSetting());
+            Assert.False(App.FeedbackHasBeenSent());
+            Assert.False(App.DisonnectEmployeeFromPhone(DeviceId, "10", "Android").Result);
+
+            var lColor = App.GraphicsColorFromHex("FF8000");
+            Assert.Equal((255, 128, 0), (lColor.R, lColor.G, lColor.B));
+        }
+
+        // Job 20: web service calls answered from the server's state.
+        [Fact]
+        public void WebServiceCalls()
+        {
+            Connect();
+            Assert.Equal("Deze pas is onbekend", WebService.Instance.ConnectCard("0000", DeviceId, "10", "Android").Result);
+            Assert.Equal("Pas van Anna de Vries is gekoppeld", WebService.Instance.ConnectCard(Anna, DeviceId, "10", "Android").Result);
+            Assert.Equal("Personal", ServerDevice.Mode);
+
+            ServerDevice.Mode = "Event";
+            ServerDevice.EventId = "EV1";
+            var lEvent = WebService.Instance.GetEventData(DeviceId, "10", "Android", "Phone", true, true).Result;
+            Assert.Equal(("EV1", "Zomerfeest", new System.DateTime(2026, 6, 1, 17, 0, 0)), (lEvent.EventID, lEvent.EventName, lEvent.StartDate));
+            Assert.Equal(Server.BaseUrl + "/Info?Event=EV1", lEvent.InfoButtonURL);
+
+            Assert.Equal("", WebService.Instance.CheckVerificationStatus(DeviceId).Result);
+            ServerDevice.Link = PolarServer.LinkState.Pending;
+            Assert.Equal("Pending", WebService.Instance.CheckVerificationStatus(DeviceId).Result);
+        }
+
+        [Fact]
+        public void SeparateBrowserForOtherHostsOfAServerPage()
+        {
+            var lBase = "https://server.example/PolarServer.asp?Screen=GetBlobScript&Script=vCard";
+            var lService = WebService.Instance;
+            Assert.False(lService.URLmustBeLoadedInSeparateBrowser(lBase, "https://server.example/polarserver.asp?Script=PassportSettings"));
+            Assert.False(lService.URLmustBeLoadedInSeparateBrowser(lBase, "https://server.example/AppPool_7/PolarServer.asp?x=1"));
+            Assert.True(lService.URLmustBeLoadedInSeparateBrowser(lBase, "https://other.example/PolarServer.asp?x=1"));
+            Assert.False(lService.URLmustBeLoadedInSeparateBrowser("https://server.example/page.html", "https://other.example/"));
+        }
+
+        [Fact]
+        public void ServerIdComesOutOfAnIxnezoCode()
+        {
+            string lCode = ":IXNEZO:10:NOTIFICATION";
+            Assert.Equal(10, SystemManager.ServerIDFromURL(ref lCode, 0));
+            Assert.Equal(":IXNEZO:NOTIFICATION", lCode);
+            lCode = "https://validatie.ixnezo.com/?c=ABC";
+            Assert.Equal(7, SystemManager.ServerIDFromURL(ref lCode, 7));
+            Assert.Equal("https://validatie.ixnezo.com/?c=ABC", lCode);
+        }
+
+        [Fact]
+        public void AppVersionComesFromTheManifestThroughFormsInit()
+        {
+            Xamarin.Forms.Forms.Init(Phone.AppContext, null);
+            var lVersion = Xamarin.Forms.DependencyService.Get<IAppVersion>();
+            Assert.Equal(("2.1", "12"), (lVersion.GetVersion(), lVersion.GetBuild()));
+        }
+
+        [Fact]
+        public void ScannedCodesAreRecognised()
+        {
+            foreach (var lCard in Server.Data.cards)
+            {
+                var lCode = PolarServer.Server.CardCode(lCard);
+                Assert.True(App.ValidQR(lCode));
+                Assert.True(App.IsPersonalCard(lCode));
+                Assert.Equal(lCard.number, App.DecryptedGuid(Globals.ReadTag(lCode, "?c=", "&")));
+            }
+            Assert.True(App.ValidQR(":IXNEZO:0:ZOMERFEEST"));
+            Assert.False(App.IsPersonalCard(":IXNEZO:0:ZOMERFEEST"));
+            Assert.True(App.ValidQR("https://portal.example/x?a=1&CWappAction=%3AIXNEZO%3A0%3AEXIT"));
+            Assert.False(App.ValidQR("hello"));
+            Assert.False(App.ValidQR("https://example.org/validatie.ixnezo.com/padding-to-push-it-out"));
+        }
+
+        [Fact]
+        public void TagsAndStringParts()
+        {
+            Assert.Equal("12", Globals.ReadTag("x&s=12&c=3", "&S=", "&"));
+            Assert.Equal("3", Globals.ReadTag("x&c=3", "&c=", "&"));
+            Assert.Equal("", Globals.ReadTag("&c=3", "&c=", "&"));
+            Assert.Equal("", Globals.ReadTag("abc", "&c=", "&"));
+
+            string lRest = "a;b;;c";
+            Assert.Equal("a", Globals.GetStringPart(ref lRest, ";", true));
+            Assert.Equal("b", Globals.GetStringPart(ref lRest, ";", true));
+            Assert.Equal("", Globals.GetStringPart(ref lRest, ";", true));
+            Assert.Equal("c", Globals.GetStringPart(ref lRest, ";", true));
+            Assert.Equal("", lRest);
+            lRest = "oneXtwo";
+            Assert.Equal("one", Globals.GetStringPart(ref lRest, "x"));
+            Assert.Equal("two", lRest);
+        }
+    }
+}
