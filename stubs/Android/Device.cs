@@ -139,7 +139,10 @@ namespace Android.StandIn
             using (var lDone = new ManualResetEventSlim())
             {
                 Post(() => { try { pAction(); } catch (Exception e) { lError = e; } finally { lDone.Set(); } });
-                lDone.Wait();
+                if (!lDone.Wait(TimeSpan.FromSeconds(60)))
+                {
+                    throw new TimeoutException("the UI thread is blocked");
+                }
             }
             if (lError != null)
             {
@@ -692,9 +695,23 @@ namespace Android.StandIn
 
         // ** Commands ** //
 
+        /// <summary>Waits until the UI thread has no work left, as a person's next command would.</summary>
+        void WaitIdle()
+        {
+            for (int i = 0; i < 100 && !OnUiThread; i++)
+            {
+                Invoke(() => { });
+                if (mQueue.Count == 0)
+                {
+                    return;
+                }
+            }
+        }
+
         /// <summary>Runs one console command on the UI thread.</summary>
         public void Execute(string pLine)
         {
+            WaitIdle();
             var lLine = pLine.Trim();
             var lCommand = lLine.Split(' ')[0];
             var lArgument = lLine.Length > lCommand.Length ? lLine.Substring(lCommand.Length + 1).Trim() : "";
@@ -777,6 +794,7 @@ namespace Android.StandIn
         /// <summary>A clean phone: every activity finished, data and grants cleared, every app back, network on.</summary>
         public void Reset()
         {
+            WaitIdle();
             Invoke(() =>
             {
                 foreach (var lActivity in Enumerable.Reverse(mStack).ToList())

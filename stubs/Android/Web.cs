@@ -90,7 +90,7 @@ namespace Android.Webkit
                 lDocument.ExecuteScript("Object.defineProperty(Element.prototype, 'innerText', { get: function() { return this.textContent; } });");
                 Device.Current.Post(() =>
                 {
-                    if (lLoad != mLoads)
+                    if (lLoad != mLoads || (Context as Android.App.Activity)?.IsFinishing == true)
                     {
                         return;
                     }

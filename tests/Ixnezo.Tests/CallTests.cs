@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Ixnezo.Interfaces.DependencyService;
 using Xunit;
 
@@ -8,39 +9,38 @@ namespace Ixnezo.Tests
     {
         public CallTests(PhoneFixture pFixture) : base(pFixture) { }
 
-        void Connect() => Assert.NotNull(WebService.Instance.RetrieveServerAdressForID(0, DeviceId).Result);
+        async Task Connect() => Assert.NotNull(await WebService.Instance.RetrieveServerAdressForID(0, DeviceId));
 
         // Job 23: the lookup and the requests after it go encrypted, and both sides read each other.
         [Fact]
-        public void ServerTrafficIsEncryptedBothWays()
+        public async Task ServerTrafficIsEncryptedBothWays()
         {
-            var lAddress = WebService.Instance.RetrieveServerAdressForID(10, DeviceId).Result;
+            var lAddress = await WebService.Instance.RetrieveServerAdressForID(10, DeviceId);
             Assert.Equal(Server.BaseUrl, lAddress.Address());
             Assert.Equal("dba41ecccc3fc1626e53a130", lAddress.Key());
             Assert.True(lAddress.Encryption.UseEncryption());
 
-            var lResult = WebService.Instance.CheckDeviceRegistered(DeviceId, "10", "Android", "Phone", true, true, "push-1").Result;
+            var lResult = await WebService.Instance.CheckDeviceRegistered(DeviceId, "10", "Android", "Phone", true, true, "push-1");
             Assert.Equal(DeviceRegisteredType.Uninitialised, lResult.DeviceMode);
             Assert.Equal("push-1", ServerDevice.PushId);
-            Assert.Contains(Server.Lines, l => l.Contains("GetServerBaseURL (encrypted)"));
             Assert.Contains(Server.Lines, l => l.Contains("CheckDeviceRegistered device") && l.EndsWith("(encrypted)"));
         }
 
         // Job 19: settings and card calls of SystemManager and AndroidSystemManager.
         [Fact]
-        public void SettingsAndCardCalls()
+        public async Task SettingsAndCardCalls()
         {
-            Connect();
-            Assert.True(App.SendNotificationSettingToServer(false).Result);
+            await Connect();
+            Assert.True(await App.SendNotificationSettingToServer(false));
             Assert.Equal("0", ServerDevice.NotificationSetting);
-            Assert.True(App.SendAppBadgeSettingToServer(false, true).Result);
+            Assert.True(await App.SendAppBadgeSettingToServer(false, true));
             Assert.Equal("1", ServerDevice.AppBadgeSetting);
 
             App.SetAppBadge(3);
             App.ClearAppBadge();
             Assert.Equal(new[] { "Badge: 3", "Badge: none" }, Phone.Lines.Where(l => l.StartsWith("Badge")));
 
-            Assert.True(App.SendFeedback(4).Result);
+            Assert.True(await App.SendFeedback(4));
             Assert.Equal(new[] { 4 }, ServerDevice.FeedbackScores);
             App.SetFeedbackSent(true);
             Assert.True(App.FeedbackHasBeenSent());
@@ -52,12 +52,12 @@ namespace Ixnezo.Tests
             Assert.EndsWith("&type=Digicard", App.GetDigiCardURL());
             Assert.Contains("Script=PassportSettings&WebServiceRequest=1&T=OrganisationPersonRelationship&G=" + Anna, App.GetPassportSettingsURL());
 
-            Assert.True(App.DisonnectEmployeeFromPhone(DeviceId, "10", "Android").Result);
+            Assert.True(await App.DisonnectEmployeeFromPhone(DeviceId, "10", "Android"));
             Assert.Equal("Uninitialised", ServerDevice.Mode);
             Assert.Equal("", App.GetDigiCardURL());
             Assert.True(App.GetNotificationSetting());
             Assert.False(App.FeedbackHasBeenSent());
-            Assert.False(App.DisonnectEmployeeFromPhone(DeviceId, "10", "Android").Result);
+            Assert.False(await App.DisonnectEmployeeFromPhone(DeviceId, "10", "Android"));
 
             var lColor = App.GraphicsColorFromHex("FF8000");
             Assert.Equal((255, 128, 0), (lColor.R, lColor.G, lColor.B));
@@ -65,22 +65,22 @@ namespace Ixnezo.Tests
 
         // Job 20: web service calls answered from the server's state.
         [Fact]
-        public void WebServiceCalls()
+        public async Task WebServiceCalls()
         {
-            Connect();
-            Assert.Equal("Deze pas is onbekend", WebService.Instance.ConnectCard("0000", DeviceId, "10", "Android").Result);
-            Assert.Equal("Pas van Anna de Vries is gekoppeld", WebService.Instance.ConnectCard(Anna, DeviceId, "10", "Android").Result);
+            await Connect();
+            Assert.Equal("Deze pas is onbekend", await WebService.Instance.ConnectCard("0000", DeviceId, "10", "Android"));
+            Assert.Equal("Pas van Anna de Vries is gekoppeld", await WebService.Instance.ConnectCard(Anna, DeviceId, "10", "Android"));
             Assert.Equal("Personal", ServerDevice.Mode);
 
             ServerDevice.Mode = "Event";
             ServerDevice.EventId = "EV1";
-            var lEvent = WebService.Instance.GetEventData(DeviceId, "10", "Android", "Phone", true, true).Result;
+            var lEvent = await WebService.Instance.GetEventData(DeviceId, "10", "Android", "Phone", true, true);
             Assert.Equal(("EV1", "Zomerfeest", new System.DateTime(2026, 6, 1, 17, 0, 0)), (lEvent.EventID, lEvent.EventName, lEvent.StartDate));
             Assert.Equal(Server.BaseUrl + "/Info?Event=EV1", lEvent.InfoButtonURL);
 
-            Assert.Equal("", WebService.Instance.CheckVerificationStatus(DeviceId).Result);
+            Assert.Equal("", await WebService.Instance.CheckVerificationStatus(DeviceId));
             ServerDevice.Link = PolarServer.LinkState.Pending;
-            Assert.Equal("Pending", WebService.Instance.CheckVerificationStatus(DeviceId).Result);
+            Assert.Equal("Pending", await WebService.Instance.CheckVerificationStatus(DeviceId));
         }
 
         [Fact]

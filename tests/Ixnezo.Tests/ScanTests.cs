@@ -1,5 +1,6 @@
 using System.Net.Http;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.Widget;
 using Ixnezo.Droid.Activities;
 using Xunit;
@@ -57,7 +58,7 @@ namespace Ixnezo.Tests
 
         // Job 6: linking a card through the mail, its confirm and deny links, and a card without e-mail.
         [Fact]
-        public void LinkCardThroughTheMail()
+        public async Task LinkCardThroughTheMail()
         {
             OpenScanner("btnNFC");
             Run("scan " + CardCode(Anna));
@@ -69,7 +70,7 @@ namespace Ixnezo.Tests
             Run("tap OpenEmailButton");
             WaitLine("Snackbar: " + Strings.ErrorMessages.NoMailAppFoundDetails);
 
-            new HttpClient().GetStringAsync(Server.BaseUrl + "/Verify?DeviceID=" + DeviceId + "&Answer=Accepted").Wait();
+            await new HttpClient().GetStringAsync(Server.BaseUrl + "/Verify?DeviceID=" + DeviceId + "&Answer=Accepted");
             WaitScreen<VerificationConfirmationActivity>();
             Run("tap ShowProfileButton");
             WaitScreen<MainActivity>();
@@ -77,12 +78,12 @@ namespace Ixnezo.Tests
         }
 
         [Fact]
-        public void DeniedLinkGoesBackToTheStart()
+        public async Task DeniedLinkGoesBackToTheStart()
         {
             OpenScanner("btnNFC");
             Run("scan " + CardCode(Chris));
             WaitScreen<CheckEmailActivity>();
-            new HttpClient().GetStringAsync(Server.BaseUrl + "/Verify?DeviceID=" + DeviceId + "&Answer=Denied").Wait();
+            await new HttpClient().GetStringAsync(Server.BaseUrl + "/Verify?DeviceID=" + DeviceId + "&Answer=Denied");
             Wait(() => Count("Activity started: IntroActivity") == 2, "start again");
             WaitScreen<ConnectorActivity>();
         }
