@@ -312,7 +312,7 @@ namespace Android.StandIn
             {
                 foreach (var lOld in Enumerable.Reverse(mStack).ToList())
                 {
-                    FinishNow(lOld, false);
+                    FinishNow(lOld, false, false);
                 }
             }
             else if (Top != null && Top.mResumed)
@@ -361,7 +361,7 @@ namespace Android.StandIn
             Post(() => Enumerable.Reverse(lAll).ToList().ForEach(a => FinishNow(a, false)));
         }
 
-        void FinishNow(Activity pActivity, bool pResumeBelow)
+        void FinishNow(Activity pActivity, bool pResumeBelow, bool pCloseApp = true)
         {
             if (!mStack.Contains(pActivity))
             {
@@ -380,7 +380,7 @@ namespace Android.StandIn
                 mDialog = null;
             }
             Print("Activity finished: " + pActivity.GetType().Name);
-            if (mStack.Count == 0)
+            if (mStack.Count == 0 && pCloseApp)
             {
                 Print("App closed");
             }

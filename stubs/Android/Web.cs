@@ -140,6 +140,7 @@ namespace Android.Webkit
         }
 
         /// <summary>The page's text, as the phone's screen shows it.</summary>
-        public string Text => Document?.Body?.TextContent is string t ? string.Join(" ", t.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)) : "";
+        public string Text => Document?.Body == null ? "" :
+            string.Join(" ", Document.Body.Descendants<IText>().SelectMany(t => t.Data.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)));
     }
 }
