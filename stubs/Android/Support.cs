@@ -21,7 +21,6 @@ namespace Android.Support.V4.App
         public FragmentActivity Activity { get; internal set; }
         public bool IsAdded => Activity != null;
         public bool IsHidden => mHidden;
-        public View View => mView;
         public Android.Content.Res.Resources Resources => Activity.Resources;
 
         public virtual void OnCreate(Bundle savedInstanceState) { }

@@ -12,7 +12,6 @@ namespace Android.Graphics
 {
     public struct Color
     {
-        public int ToArgb() => mArgb;
         readonly int mArgb;
         public Color(int pArgb) { mArgb = pArgb; }
         public static Color Argb(int a, int r, int g, int b) => new Color((a << 24) | (r << 16) | (g << 8) | b);

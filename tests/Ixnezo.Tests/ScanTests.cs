@@ -83,6 +83,9 @@ namespace Ixnezo.Tests
             OpenScanner("btnNFC");
             Run("scan " + CardCode(Chris));
             WaitScreen<CheckEmailActivity>();
+            Run("scan");
+            Run("tap CancelButton");
+            WaitScreen<ScanActivity>();
             await new HttpClient().GetStringAsync(Server.BaseUrl + "/Verify?DeviceID=" + DeviceId + "&Answer=Denied");
             Wait(() => Count("Activity started: IntroActivity") == 2, "start again");
             WaitScreen<ConnectorActivity>();
