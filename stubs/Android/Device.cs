@@ -31,6 +31,7 @@ namespace Android.StandIn
         }
 
         readonly Assembly mApp;
+        readonly List<Type> mViewTypes;
         readonly string mResources, mAssets;
         readonly Dictionary<int, KeyValuePair<string, string>> mResourceNames = new Dictionary<int, KeyValuePair<string, string>>();
         readonly BlockingCollection<Action> mQueue = new BlockingCollection<Action>();
@@ -83,6 +84,7 @@ namespace Android.StandIn
                 }
             }
 
+            mViewTypes = typeof(Device).Assembly.GetTypes().Concat(pApp.GetTypes()).Where(t => typeof(View).IsAssignableFrom(t)).ToList();
             Preferences = new Preferences(Path.Combine(DataFolder, "preferences.txt"));
             mGranted = new HashSet<string>(ReadLines("permissions.txt"));
             mUiThread = new Thread(Loop) { IsBackground = true, Name = "UI" };
@@ -152,7 +154,6 @@ namespace Android.StandIn
 
         // ** What the phone shows ** //
 
-        public event Action<string> Printed;
         public void Print(string pLine)
         {
             lock (mLines)
@@ -160,7 +161,6 @@ namespace Android.StandIn
                 mLines.Add(pLine);
             }
             Console.WriteLine(pLine);
-            Printed?.Invoke(pLine);
         }
 
         public List<string> Lines { get { lock (mLines) return mLines.ToList(); } }
@@ -182,8 +182,6 @@ namespace Android.StandIn
             }
             return false;
         }
-
-        public bool WaitForLine(string pText, int pTimeoutMs = 30000) => WaitFor(() => Lines.Any(l => l.Contains(pText)), pTimeoutMs);
 
         // ** Resources ** //
 
@@ -238,7 +236,7 @@ namespace Android.StandIn
         View Build(XElement pElement, Context pContext)
         {
             var lName = pElement.Name.LocalName;
-            var lTypes = typeof(Device).Assembly.GetTypes().Concat(mApp.GetTypes()).Where(t => typeof(View).IsAssignableFrom(t)).ToList();
+            var lTypes = mViewTypes;
             var lType = !lName.Contains('.')
                 ? lTypes.FirstOrDefault(t => t.Name == lName && (t.Namespace == "Android.Widget" || t.Namespace == "Android.Views" || t.Namespace == "Android.Webkit"))
                 : lTypes.FirstOrDefault(t => string.Equals(t.FullName, lName, StringComparison.OrdinalIgnoreCase)) ?? lTypes.SingleOrDefault(t => t.Name == lName.Split('.').Last());
@@ -635,25 +633,11 @@ namespace Android.StandIn
 
         // ** Views on screen ** //
 
-        IEnumerable<View> ShownViews(View pView)
-        {
-            if (pView == null || pView.Visibility != ViewStates.Visible)
-            {
-                yield break;
-            }
-            yield return pView;
-            foreach (var lChild in (pView as ViewGroup)?.Children ?? new List<View>())
-            {
-                foreach (var lView in ShownViews(lChild))
-                {
-                    yield return lView;
-                }
-            }
-        }
-
         IEnumerable<View> AllViews(View pView) => pView == null ? new View[0] : new[] { pView }.Concat(((pView as ViewGroup)?.Children ?? new List<View>()).SelectMany(AllViews));
 
         /// <summary>The web view on screen: the first whose parent is shown.</summary>
+        BottomNavigationBar.BottomBar Bar => AllViews(Top?.mContentView).OfType<BottomNavigationBar.BottomBar>().FirstOrDefault();
+
         public Android.Webkit.WebView WebView => AllViews(Top?.mContentView).OfType<Android.Webkit.WebView>().FirstOrDefault(w => w.Parent == null || w.Parent.IsShown);
 
         public T View<T>(string pIdName) where T : View
@@ -666,7 +650,7 @@ namespace Android.StandIn
         {
             var lTop = Top;
             var lLines = new List<string> { "Screen: " + (lTop?.GetType().Name ?? "(home)") };
-            foreach (var lView in ShownViews(lTop?.mContentView).Where(v => v.Id != 0))
+            foreach (var lView in AllViews(lTop?.mContentView).Where(v => v.Id != 0 && v.IsShown))
             {
                 lLines.Add("  " + ResourceName(lView.Id) + " " + lView.GetType().Name + (lView is Android.Widget.TextView t ? " \"" + t.Text + "\"" : ""));
             }
@@ -675,7 +659,7 @@ namespace Android.StandIn
                 var lShown = lFragments.SupportFragmentManager.mFragments.Where(f => !f.IsHidden).Select(f => f.GetType().Name);
                 lLines.Add("Fragment: " + string.Join(", ", lShown));
             }
-            var lBar = AllViews(lTop?.mContentView).OfType<BottomNavigationBar.BottomBar>().FirstOrDefault();
+            var lBar = Bar;
             if (lBar != null)
             {
                 lLines.Add("Tabs: " + string.Join(", ", lBar.Items.Select((t, i) => i + " " + t.Title + (i == lBar.CurrentTabPosition ? " (selected)" : ""))));
@@ -723,7 +707,7 @@ namespace Android.StandIn
                     case "screen": Print(Screen()); break;
                     case "tap": (View<View>(lArgument) ?? throw new ArgumentException("no view " + lArgument + " on screen")).PerformClick(); break;
                     case "back": if (mDialog != null) mDialog = null; else Top?.OnBackPressed(); break;
-                    case "tab": AllViews(Top?.mContentView).OfType<BottomNavigationBar.BottomBar>().First().Tap(int.Parse(lArgument)); break;
+                    case "tab": (Bar ?? throw new InvalidOperationException("no tabs on screen")).Tap(int.Parse(lArgument)); break;
                     case "scan": Scan(lArgument); break;
                     case "grant": AnswerPermissions(true); break;
                     case "deny": AnswerPermissions(false); break;

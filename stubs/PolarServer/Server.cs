@@ -92,14 +92,12 @@ namespace PolarServer
 
         // ** State for tests ** //
 
-        public event Action<string> Printed;
         public List<string> Lines { get { lock (mLines) return mLines.ToList(); } }
 
         public void Print(string pLine)
         {
             lock (mLines) mLines.Add(pLine);
             Console.WriteLine(pLine);
-            Printed?.Invoke(pLine);
         }
 
         public void Reset()
