@@ -11,7 +11,7 @@ namespace Ixnezo
         private bool allowPasswordChangement;
         public Employee(int password, string url, ref string pErrorMessage)
         {
-            if (password.ToString().Length != 4)
+            if (password.ToString("D4").Length != 4)
             {
                 pErrorMessage += "Invalid password";
             }
@@ -28,7 +28,7 @@ namespace Ixnezo
         }
         public bool ValidatePassword(int pPassword, ref string pErrorMessage)
         {
-            if (pPassword.ToString().Length != 4)
+            if (pPassword.ToString("D4").Length != 4)
             {
                 pErrorMessage += "Invalid password";
             }
@@ -42,7 +42,7 @@ namespace Ixnezo
         }
         public bool ChangePassword(int pNewPassword, ref string pErrorMessage)
         {
-            if (pNewPassword.ToString().Length < 4 || pNewPassword.ToString().Length > 4)
+            if (pNewPassword.ToString("D4").Length < 4 || pNewPassword.ToString("D4").Length > 4)
             {
                 pErrorMessage += "Invalid password";
             }

@@ -73,7 +73,7 @@ namespace Ixnezo
         public string Encrypt(string message)
         {
             //Hier wordt de berichtout naar de server mee encrypted. 
-            AesManaged aesEncryptor = new AesManaged();
+            using AesManaged aesEncryptor = new AesManaged();
 
             aesEncryptor.Key = Convert.FromBase64String(mSessionKey);
             aesEncryptor.Mode = CipherMode.CBC;
@@ -81,7 +81,7 @@ namespace Ixnezo
 
             aesEncryptor.IV = Convert.FromBase64String(mSessionKey);
 
-            var encryptor = aesEncryptor.CreateEncryptor();
+            using var encryptor = aesEncryptor.CreateEncryptor();
 
             var bytes = System.Text.Encoding.UTF8.GetBytes(message);
 
@@ -95,7 +95,7 @@ namespace Ixnezo
         public string Decrypt(string message)
         {
             //Hier worden de berichten mee ontcijferd
-            AesManaged aesEncryptor = new AesManaged();
+            using AesManaged aesEncryptor = new AesManaged();
 
             aesEncryptor.Key = Convert.FromBase64String(mSessionKey);
             aesEncryptor.Mode = CipherMode.CBC;
@@ -103,7 +103,7 @@ namespace Ixnezo
 
             aesEncryptor.IV = Convert.FromBase64String(mSessionKey);
 
-            var decryptor = aesEncryptor.CreateDecryptor();
+            using var decryptor = aesEncryptor.CreateDecryptor();
 
             var bytes = Convert.FromBase64String(message);
 

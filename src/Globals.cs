@@ -134,7 +134,7 @@ namespace Ixnezo {
 
             int pos = pTag.IndexOf(pSetting, StringComparison.OrdinalIgnoreCase);
 
-            if (pos > 0)
+            if (pos >= 0)
             {
                 Result = pTag.Substring(pos + pSetting.Length);
                 pos = Result.IndexOf(pSepChar);
@@ -155,11 +155,11 @@ namespace Ixnezo {
             if (pos >= 0)
             {
                 int lEnd = Result.IndexOf(pSepChar, pos + pSetting.Length, StringComparison.OrdinalIgnoreCase);
-                if (lEnd == 0)
+                if (lEnd == -1)
                 {
-                    lEnd = Result.Length;
+                    lEnd = Result.Length - 1;
                 }
-                Result = Result.Substring(0, (pos - 1)) + Result.Substring(lEnd + 1);
+                Result = Result.Substring(0, pos) + Result.Substring(lEnd + 1);
             }
 
             if ((!string.IsNullOrEmpty(pNewValue)) | (!pRemoveEmptySetting))
@@ -178,11 +178,11 @@ namespace Ixnezo {
             if (pos >= 0)
             {
                 int lEnd = Result.IndexOf("&", pos + pParameterName.Length + 2, StringComparison.Ordinal);
-                if (lEnd == 0)
+                if (lEnd == -1)
                 {
-                    lEnd = Result.Length;
+                    lEnd = Result.Length - 1;
                 }
-                Result = Result.Substring(0, pos) + Result.Substring(lEnd + 1);
+                Result = Result.Substring(0, pos + 1) + Result.Substring(lEnd + 1);
             }
 
             if ((pNewValue != "") || (!pRemoveEmptySetting))
@@ -205,7 +205,7 @@ namespace Ixnezo {
         }
         public static string GetFilePath(string pFileName)
         {
-            string lPath = System.IO.Path.GetDirectoryName(pFileName) + "\\";
+            string lPath = System.IO.Path.GetDirectoryName(pFileName) + System.IO.Path.DirectorySeparatorChar;
             return lPath;
         }
         public static string GetFileName(string pFileName)
@@ -287,8 +287,8 @@ namespace Ixnezo {
             {
                 lPos++;
                 string lCH;
-                lCH = pInputLine.Substring(lPos,1);
-                if (!lHasQuote & (lParOpen == 0) & !lHasBracket & (pInputLine.Substring(lPos, pSepChar.Length).ToUpper() == pSepChar) | lPos >= pInputLine.Length)
+                lCH = Left(pInputLine.Substring(lPos), 1);
+                if (!lHasQuote & (lParOpen == 0) & !lHasBracket & (Left(pInputLine.Substring(lPos), pSepChar.Length).ToUpper() == pSepChar) | lPos >= pInputLine.Length)
                     //Stop command at SepChar, unless we are between quotes
                 {
                     lReady = true;
@@ -297,7 +297,7 @@ namespace Ixnezo {
                 {
                     if (lCH == lQuoteType)
                     {
-                        if (pInputLine.Substring(lPos + 1, 1) == lQuoteType)
+                        if (Left(pInputLine.Substring(lPos + 1), 1) == lQuoteType)
                         {
                             lPos++; //we have a double quote, add it to the command
                         }
@@ -355,7 +355,7 @@ namespace Ixnezo {
             if ((lParOpen > 0) & string.IsNullOrEmpty(pErrorMessage)) { pErrorMessage = "Parenthesis do not match (to many opened)"; }
 
             string lResult = pInputLine.Substring(0, lPos);
-            pInputLine = pInputLine.Substring(lPos + pSepChar.Length);
+            pInputLine = pInputLine.Substring(Min(lPos + pSepChar.Length, pInputLine.Length));
 
             return lResult;
         }

@@ -61,7 +61,7 @@ namespace Ixnezo
         {
             if (File.Exists(mcFileName))
             {
-                using (Stream stream = File.Open(mcFileName, FileMode.Open))
+                using (Stream stream = File.Open(mcFileName, FileMode.Open, FileAccess.Read, FileShare.Delete))
                 {
                     try
                     {

@@ -239,7 +239,7 @@ namespace Ixnezo
         public static int ServerIDFromURL(ref string pUrl, int pDefaultServerID)
         {
             // ":IXNEZO:1:" wordt gebruikt voor server index of mutation code, de defaultServerID wordt gebruikt als deze onbekend is (0)
-            if (Globals.Left(pUrl,8) == ":IXNEZO:")
+            if (Globals.Left(pUrl,8) == ":IXNEZO:" && pUrl.IndexOf(":", 8, StringComparison.Ordinal) >= 0)
             {
                 string lUrl = pUrl.Remove(0, 8);
                 int lEnd = lUrl.IndexOf(":", 0, StringComparison.Ordinal);
@@ -259,7 +259,7 @@ namespace Ixnezo
                 await Task.Run(() => {
                     timer = new System.Timers.Timer();
                     _requestStop = false;
-                    timer.Interval = (10 * 1000); //10 seconds
+                    timer.Interval = (SecondsBetweenPoll * 1000);
 
                     timer.Elapsed += async (sender, e) =>
                     {
@@ -291,7 +291,7 @@ namespace Ixnezo
             {
                 while (true)
                 {
-                    if (!string.IsNullOrEmpty(Verified))
+                    if (!string.IsNullOrEmpty(Verified) || _requestStop)
                     {
                         break;
                     }

@@ -137,7 +137,7 @@ namespace Ixnezo
 							LogMessageOnServer("WebService:CheckDeviceRegistered:DeviceMode:NO DEVICE MODE - NULL RETURNED", pDeviceID);
 							return null;
                     }
-                    lResult.errorMessage = Globals.GetXMLnodeValue(lWebServiceResult, "/ScannerDevice/Result/ErrorMesage", "");
+                    lResult.errorMessage = Globals.GetXMLnodeValue(lWebServiceResult, "/ScannerDevice/Result/ErrorMessage", "");
                     lResult.errorType = Globals.GetXMLnodeValue(lWebServiceResult, "/ScannerDevice/Result/Error", "");
                     return lResult;
                 }
@@ -154,7 +154,7 @@ namespace Ixnezo
 		{
 			StringWriter sw = new StringWriter();
 			XmlTextWriter tx = new XmlTextWriter(sw);
-			doc.WriteTo(tx);
+			doc?.WriteTo(tx);
 			return sw.ToString();
 		}
 
@@ -325,7 +325,7 @@ namespace Ixnezo
 				lWebRequest.Timeout = pTimeoutMs;
 				lWebRequest.Method = "GET";
 
-				WebResponse lWebResponse = lWebRequest.GetResponse();
+				WebResponse lWebResponse = await lWebRequest.GetResponseAsync();
 				Stream lStream = lWebResponse.GetResponseStream();
 
 				string lResultContent = "";
@@ -401,7 +401,7 @@ namespace Ixnezo
 			}
 
 			//Ixnezo NFC taginitialisation codes are in the format IXNEZO:serverID:cardnumber
-			if (CardData.Contains(":IXNEZO:"))
+			if (CardData.Contains(":IXNEZO:") && CardData.IndexOf(':', 8) >= 0)
             {
 				var lTemp = CardData;
 				//Remove 'IXNEZO:'

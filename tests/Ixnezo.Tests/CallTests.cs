@@ -1,4 +1,7 @@
+using System.Diagnostics;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Ixnezo.Interfaces.DependencyService;
 using Xunit;
@@ -81,6 +84,21 @@ namespace Ixnezo.Tests
             Assert.Equal("", await WebService.Instance.CheckVerificationStatus(DeviceId));
             ServerDevice.Link = PolarServer.LinkState.Pending;
             Assert.Equal("Pending", await WebService.Instance.CheckVerificationStatus(DeviceId));
+
+            int lPolls = Server.Lines.Count(l => l.Contains("CheckVerificationStatus"));
+            var lPoll = App.PollVerificationStatusUntillResult(DeviceId, 1);
+            Wait(() => Server.Lines.Count(l => l.Contains("CheckVerificationStatus")) > lPolls, "polling");
+            App.CancelTimer();
+            Assert.True(lPoll.Wait(10000), "a cancelled poll ends");
+            Assert.False(lPoll.Result);
+
+            var lSilentServer = new TcpListener(IPAddress.Loopback, 0);
+            lSilentServer.Start();
+            var lWatch = Stopwatch.StartNew();
+            var lRequest = WebService.Instance.ExecuteWebServiceRequest_Core("http://127.0.0.1:" + ((IPEndPoint)lSilentServer.LocalEndpoint).Port + "/?a=1", DeviceId, 3000, false);
+            Assert.True(lWatch.ElapsedMilliseconds < 1000, "the caller waits for no answer");
+            Assert.Contains(Strings.ErrorMessages.CardScanErrorMessage, (await lRequest).InnerText);
+            lSilentServer.Stop();
         }
 
         [Fact]
@@ -135,8 +153,19 @@ namespace Ixnezo.Tests
         {
             Assert.Equal("12", Globals.ReadTag("x&s=12&c=3", "&S=", "&"));
             Assert.Equal("3", Globals.ReadTag("x&c=3", "&c=", "&"));
-            Assert.Equal("", Globals.ReadTag("&c=3", "&c=", "&"));
+            Assert.Equal("3", Globals.ReadTag("&c=3", "&c=", "&"));
             Assert.Equal("", Globals.ReadTag("abc", "&c=", "&"));
+            Assert.Equal("A=1]C=3]B=9]", Globals.SetTag("A=1]B=2]C=3]", "B=", "9"));
+            Assert.Equal("B=2]A=5]", Globals.SetTag("A=1]B=2]", "A=", "5"));
+            Assert.Equal("A=1]B=9]", Globals.SetTag("A=1]B=2", "B=", "9"));
+            Assert.Equal("p.asp?x=1&y=3&P=9&", Globals.SetURLparameter("p.asp?x=1&P=2&y=3&", "P", "9"));
+            Assert.Equal("p.asp?x=1&P=9&", Globals.SetURLparameter("p.asp?x=1&P=2", "P", "9"));
+            Assert.Equal("dir" + System.IO.Path.DirectorySeparatorChar, Globals.GetFilePath(System.IO.Path.Combine("dir", "file.txt")));
+
+            string lLine = "a,'b,c'", lSep = ",", lError = "";
+            Assert.Equal("a", Globals.GetCommand(ref lLine, ref lSep, ref lError));
+            Assert.Equal("'b,c'", Globals.GetCommand(ref lLine, ref lSep, ref lError));
+            Assert.Equal(("", ""), (lLine, lError));
 
             string lRest = "a;b;;c";
             Assert.Equal("a", Globals.GetStringPart(ref lRest, ";", true));

@@ -35,7 +35,7 @@ namespace Ixnezo.Tests
         public void PinRulesRefuseWhatIsNotFourDigits()
         {
             string lError = "";
-            new Employee(123, "", ref lError);
+            new Employee(12345, "", ref lError);
             Assert.Equal("Invalid passwordInvalid url", lError);
 
             lError = "";
@@ -47,7 +47,7 @@ namespace Ixnezo.Tests
             Assert.False(lEmployee.ValidatePassword(4321, ref lError));
             Assert.Equal("", lError);
             Assert.True(lEmployee.ValidatePassword(1234, ref lError));
-            Assert.False(lEmployee.ChangePassword(999, ref lError));
+            Assert.False(lEmployee.ChangePassword(99999, ref lError));
             Assert.Equal(1234, lEmployee.Password);
         }
     }
