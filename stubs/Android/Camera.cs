@@ -16,6 +16,7 @@ namespace Android.Hardware.Camera2.Params
     {
         public Android.Util.Size[] GetOutputSizes(Java.Lang.Class pClass) =>
             new[] { new Android.Util.Size(1920, 1080), new Android.Util.Size(1280, 720), new Android.Util.Size(640, 480) };
+        public Android.Util.Size[] GetOutputSizes(int pFormat) => GetOutputSizes((Java.Lang.Class)null);
     }
 }
 

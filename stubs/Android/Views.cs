@@ -43,6 +43,7 @@ namespace Android.Graphics
             Height = pHeight;
             Pixels = pPixels ?? Enumerable.Repeat((byte)255, pWidth * pHeight).ToArray();
         }
+        public void Recycle() { }
     }
 
     public static class BitmapFactory

@@ -81,11 +81,13 @@ namespace Ixnezo.Tests
         public async Task DeniedLinkGoesBackToTheStart()
         {
             OpenScanner("btnNFC");
+            Run("scan " + CardCode(Anna));
+            WaitScreen<CheckEmailActivity>();
+            Run("tap CancelButton");
+            WaitScreen<ScanActivity>();
             Run("scan " + CardCode(Chris));
             WaitScreen<CheckEmailActivity>();
             Run("scan");
-            Run("tap CancelButton");
-            WaitScreen<ScanActivity>();
             await new HttpClient().GetStringAsync(Server.BaseUrl + "/Verify?DeviceID=" + DeviceId + "&Answer=Denied");
             Wait(() => Count("Activity started: IntroActivity") == 2, "start again");
             WaitScreen<ConnectorActivity>();

@@ -56,12 +56,19 @@ namespace Ixnezo.Tests
             WaitLine("Mail app opens mailto:info@example.com");
             Run("link https://external/https://www.example.org/");
             WaitLine("Browser opens https://www.example.org/");
+            Run("link http://external/https://www.example.org/");
+            Wait(() => Count("Browser opens https://www.example.org/") == 2, "plain external link");
             Run("link https://www.example.org/other");
             WaitScreen<BrowserActivity>();
             Run("link mailto:help@example.com");
             WaitLine("Mail app opens mailto:help@example.com");
+            Phone.RemoveApp("mail");
+            Run("link mailto:help@example.com");
+            WaitLine("Toast: " + Strings.ErrorMessages.NoMailAppFoundCaption);
             Run("link " + Server.BaseUrl + "/Close");
             Wait(() => Phone.Top is MainActivity, "in-app browser closed");
+            Run("link mailto:info@example.com");
+            Wait(() => Count("Toast: " + Strings.ErrorMessages.NoMailAppFoundCaption) == 2, "no mail app");
 
             Run("link " + Server.BaseUrl + "/AppAction:Restart");
             Wait(() => Count("Activity started: MainActivity") == 2 && Phone.Top is MainActivity && Phone.Activities.Count == 1, "restart");
@@ -118,8 +125,18 @@ namespace Ixnezo.Tests
 
             Run("upload image/*");
             WaitLine("Chooser: Bestandskeuze: Kies of maak een foto: files of type image/*, camera");
+            Run("cancel");
+            Wait(() => Count("Page receives: nothing") == 2, "cancel with the camera offered");
+            Run("upload image/*");
+            Wait(() => Count(", camera (pick") == 2, "chooser with the camera");
             Run("pick " + lFile);
             WaitLine("Page receives: file://" + lFile);
+
+            Phone.RemoveApp("camera");
+            Run("upload image/*");
+            WaitLine("Chooser: Bestandskeuze: Kies of maak een foto: files of type image/* (pick");
+            Run("pick " + lFile);
+            Wait(() => Count("Page receives: file://" + lFile) == 2, "chooser without a camera app");
         }
     }
 }

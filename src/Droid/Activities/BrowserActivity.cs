@@ -33,7 +33,7 @@ namespace Ixnezo.Droid.Activities
             var contentWrapper = FindViewById<ConstraintLayout>(Resource.Id.content);
             mWebView.SetWebChromeClient(new BrowserChromeClient(controlsWrapper, contentWrapper));
             mWebView.Settings.UseWideViewPort = true;
-            mWebView.Settings.MixedContentMode = Android.Webkit.MixedContentHandling.AlwaysAllow;
+            mWebView.Settings.MixedContentMode = Android.Webkit.MixedContentHandling.NeverAllow;
 
             loadScreen.Visibility = Android.Views.ViewStates.Invisible;
             mWebView.LoadUrl(URL);

@@ -64,6 +64,13 @@ namespace Ixnezo.Droid.Activities
             AndroidSystemManager.Instance.CurrentActivty = this;
         }
 
+        protected override void OnDestroy()
+        {
+            // The poll ends with this screen, whether Cancel or Back closed it.
+            AndroidSystemManager.Instance.CancelTimer();
+            base.OnDestroy();
+        }
+
         private void OpenEmailClient()
         {
             try
@@ -83,10 +90,12 @@ namespace Ixnezo.Droid.Activities
         }
         private async void StartPollingStatus()
         {
-            // Polls with the app identifier and a limit of 10, then acts on the result. The async
-            // void method means any exception from polling is not observed here.
+            // Polls with the app identifier every 10 seconds, then acts on the result unless the
+            // screen was closed. The async void method means any exception from polling is not
+            // observed here.
             bool lVerified = await AndroidSystemManager.Instance.PollVerificationStatusUntillResult(AndroidSystemManager.Instance.GetAppIdentifier(),10);
-            HandleVerifyResult(lVerified);
+            if (!IsFinishing)
+                HandleVerifyResult(lVerified);
         }
 
         public void HandleVerifyResult(bool Verified)

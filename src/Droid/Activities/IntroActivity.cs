@@ -21,8 +21,7 @@ namespace Ixnezo.Droid.Activities
     Categories = new string[]
     {
         Android.Content.Intent.CategoryDefault,
-        Android.Content.Intent.CategoryBrowsable,
-        Android.Content.Intent.ActionView
+        Android.Content.Intent.CategoryBrowsable
     },
     DataScheme = "ixnezoapp",
     DataHost = "")]
@@ -196,7 +195,7 @@ namespace Ixnezo.Droid.Activities
             {
                 string data = Intent.Data.SchemeSpecificPart;
 
-                if (data != null && data != "")
+                if (data != null && data.Length >= 2)
                 {
                     data = data.Remove(0, 2);
                     // FinishAffinity closes this activity and the ones below it before the scan

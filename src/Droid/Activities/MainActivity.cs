@@ -235,6 +235,7 @@ namespace Ixnezo.Droid.Activities
                             if(settingsOpen)
                             {
                                 webFragment.CloseSettings();
+                                settingsOpen = false;
                             }
 
                             // This flag is set by OnTabReSelected before this call, so a
@@ -325,14 +326,15 @@ namespace Ixnezo.Droid.Activities
 
                 }
                 // A camera capture returns no data URI, so the pre-created photo URI is used
-                // instead. If nothing is chosen and there is no camera URI, null is passed, which
-                // cancels the upload.
-                if (imageUri != null && results == null)
+                // instead. If nothing is chosen, null is passed, which cancels the upload; the photo
+                // URI is cleared with the callback so that a later chooser cannot pass it on.
+                if (imageUri != null && results == null && resultCode == Result.Ok)
                 {
                     results = new Android.Net.Uri[] { imageUri };
                 }
                 uploadMessage.OnReceiveValue(results);
                 uploadMessage = null;
+                imageUri = null;
             }
         }
 
@@ -363,22 +365,20 @@ namespace Ixnezo.Droid.Activities
 
                 Intent chooserIntent = Intent.CreateChooser(galleryIntent, takePhotoEnabled ? Strings.SystemStrings.FileChooser_SelectFileOrTakePicture : Strings.SystemStrings.FileChooser_SelectFile);
                 Intent takePictureIntent = new Intent(MediaStore.ActionImageCapture);
-                // When no camera app resolves, no activity is started at all, and uploadMessage
-                // stays set and is never answered.
+                // The camera is offered only when a camera app resolves; the chooser is started
+                // either way.
                 if (takePictureIntent.ResolveActivity(PackageManager) != null)
                 {
                     Java.IO.File photoFile = createImageFile();
                     imageUri = FileProvider.GetUriForFile(global::Android.App.Application.Context, PackageName + ".fileprovider", photoFile);
-                    // SetFlags replaces all the flags each time, so only the last of these three
-                    // calls has any effect.
-                    takePictureIntent.SetFlags(ActivityFlags.GrantReadUriPermission);
-                    takePictureIntent.SetFlags(ActivityFlags.GrantWriteUriPermission);
-                    takePictureIntent.SetFlags(ActivityFlags.GrantPersistableUriPermission);
+                    takePictureIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
+                    takePictureIntent.AddFlags(ActivityFlags.GrantWriteUriPermission);
+                    takePictureIntent.AddFlags(ActivityFlags.GrantPersistableUriPermission);
                     takePictureIntent.PutExtra(MediaStore.ExtraOutput, imageUri);
 
                     chooserIntent.PutExtra(Intent.ExtraInitialIntents, new IParcelable[] { takePictureIntent });
-                    StartActivityForResult(Intent.CreateChooser(chooserIntent, Strings.SystemStrings.FileChooser_Caption), FILECHOOSER_RESULTCODE);
                 }
+                StartActivityForResult(Intent.CreateChooser(chooserIntent, Strings.SystemStrings.FileChooser_Caption), FILECHOOSER_RESULTCODE);
             }
             else
             {

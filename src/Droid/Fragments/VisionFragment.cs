@@ -297,6 +297,7 @@ namespace Ixnezo.Droid.Fragments
 
 				frame.Dispose();
 				barecodeDetector.Dispose();
+				scannedImage.Recycle();
 			}
 			catch (Java.Lang.Exception e)
 			{
@@ -375,9 +376,10 @@ namespace Ixnezo.Droid.Fragments
 							map.GetOutputSizes(Java.Lang.Class.FromType(typeof(SurfaceTexture))),
 							rotatedPreviewWidth, rotatedPreviewHeight);
 
-					// The reader uses the rotated view size, not mPreviewSize; two images can be
-					// held at once.
-					mImageReader = ImageReader.NewInstance(rotatedPreviewWidth, rotatedPreviewHeight, ImageFormatType.Jpeg, 2);
+					// The reader takes the supported JPEG size closest to the rotated view size; two
+					// images can be held at once.
+					Size readerSize = ChooseOptimalSize(map.GetOutputSizes((int)ImageFormatType.Jpeg), rotatedPreviewWidth, rotatedPreviewHeight);
+					mImageReader = ImageReader.NewInstance(readerSize.Width, readerSize.Height, ImageFormatType.Jpeg, 2);
 
 					// We fit the aspect ratio of TextureView to the size of preview we picked.
 					Android.Content.Res.Orientation orientation = Resources.Configuration.Orientation;
@@ -459,8 +461,8 @@ namespace Ixnezo.Droid.Fragments
 					throw new RuntimeException("Time out waiting to lock camera opening");
 				}
 
-				// The permit is not released here; releasing it is left to the state callback once
-				// the device opens or fails.
+				// The permit is released by the state callback once the device opens or fails, or
+				// below when the open call itself throws.
 				manager.OpenCamera(mCameraId, mStateCallback, mBackgroundHandler);
 
 				captureThread = new logic.CameraCaptureThread(this);
@@ -468,6 +470,7 @@ namespace Ixnezo.Droid.Fragments
 			}
 			catch (CameraAccessException e)
 			{
+				mCameraOpenCloseLock.Release();
 				e.PrintStackTrace();
 			}
 			catch (InterruptedException e)

@@ -24,13 +24,15 @@ namespace Ixnezo.Droid.Fragments
         public string baseURL = "";
 
         /// <summary>
-        /// The URL is kept only in a field, so a fragment recreated by the system through the empty
-        /// constructor loads a null URL.
+        /// The URL is kept in the arguments as well, so a fragment recreated by the system through
+        /// the empty constructor loads it again.
         /// </summary>
         public WebFragment(string URL, bool isSettingsPage = false)
         {
             this.URL = URL;
             this.isSettingsPage = isSettingsPage;
+            Arguments = new Bundle();
+            Arguments.PutString("URL", URL);
         }
 
         public WebFragment()
@@ -41,6 +43,7 @@ namespace Ixnezo.Droid.Fragments
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            URL = Arguments?.GetString("URL");
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -128,8 +131,8 @@ namespace Ixnezo.Droid.Fragments
         /// </summary>
         public override bool ShouldOverrideUrlLoading(Android.Webkit.WebView view, Android.Webkit.IWebResourceRequest request)
         {
-            // Made visible before the checks; only the external branch hides it again here, and
-            // the others leave it shown until a later page finishes.
+            // Made visible before the checks; the branches after which no page loads here hide it
+            // again, and the others leave it shown until a later page finishes.
             parent.progressBar.Visibility = ViewStates.Visible;
             string url = request.Url.ToString();
             if (url.Contains("AppAction:Restart"))
@@ -143,20 +146,29 @@ namespace Ixnezo.Droid.Fragments
                 // Removes the part returned by GetStringPartX from the URL before it goes to the
                 // scan decision.
                 url = url.Replace(s, "");
+                parent.progressBar.Visibility = ViewStates.Gone;
                 logic.AndroidSystemManager.Instance.QRScanResultDecision(parent.Activity, url);
                 return true;
             }
             else if (url.ToLower().StartsWith("mailto:", StringComparison.Ordinal))
             {
+                parent.progressBar.Visibility = ViewStates.Gone;
                 var i = new Intent(Intent.ActionSendto, Android.Net.Uri.Parse(url));
-                parent.Activity.StartActivity(i);
+                try
+                {
+                    parent.Activity.StartActivity(i);
+                }
+                catch (ActivityNotFoundException)
+                {
+                    Toast.MakeText(parent.Activity, Strings.ErrorMessages.NoMailAppFoundCaption, ToastLength.Long).Show();
+                }
                 return true;
             }
             else if (url.ToLower().StartsWith("https://external/") || url.ToLower().StartsWith("http://external/"))
             {
                 parent.progressBar.Visibility = ViewStates.Gone;
                 var tmpStr = "";
-                if (url.Contains("https://"))
+                if (url.ToLower().StartsWith("https://external/"))
                 {
                     tmpStr = url.Substring("https://external/".Length);
                 }

@@ -124,10 +124,18 @@ namespace Ixnezo.Droid.logic
                 return true;
             }
 
-            // mailto links go to an e-mail app instead of loading in the view.
+            // mailto links go to an e-mail app instead of loading in the view; a toast says when
+            // there is none.
             if( url.StartsWith("mailto:", System.StringComparison.OrdinalIgnoreCase ) ) {
                 var intent = new Intent(Intent.ActionSendto, Uri.Parse(url));
-                mActivity.StartActivity(intent);
+                try
+                {
+                    mActivity.StartActivity(intent);
+                }
+                catch (ActivityNotFoundException)
+                {
+                    Toast.MakeText(mActivity, Strings.ErrorMessages.NoMailAppFoundCaption, ToastLength.Long).Show();
+                }
 
                 return true;
             }
