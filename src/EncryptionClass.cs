@@ -88,8 +88,7 @@ namespace Ixnezo
             var out_bytes = encryptor.TransformFinalBlock(bytes, 0, bytes.Length);
 
             // Dit is het bericht dat ik verstuur
-            var aesout= Convert.ToBase64String(out_bytes);
-            return aesout;
+            return Convert.ToBase64String(out_bytes);
         }
 
         public string Decrypt(string message)
@@ -108,10 +107,9 @@ namespace Ixnezo
             var bytes = Convert.FromBase64String(message);
 
             var out_bytes = decryptor.TransformFinalBlock(bytes, 0, bytes.Length);
-            var Decrypted = System.Text.Encoding.UTF8.GetString(out_bytes);
 
             //Dit zijn de berichten die ik ontvang
-            return Decrypted;
+            return System.Text.Encoding.UTF8.GetString(out_bytes);
         }
     }
 }

@@ -205,8 +205,7 @@ namespace Ixnezo {
         }
         public static string GetFilePath(string pFileName)
         {
-            string lPath = System.IO.Path.GetDirectoryName(pFileName) + System.IO.Path.DirectorySeparatorChar;
-            return lPath;
+            return System.IO.Path.GetDirectoryName(pFileName) + System.IO.Path.DirectorySeparatorChar;
         }
         public static string GetFileName(string pFileName)
         {
@@ -432,7 +431,7 @@ namespace Ixnezo {
         }
         private static int GetHexVal(char pHexData)
         {
-            int val = (int)pHexData;
+            int val = pHexData;
             return val - (val < 58 ? 48 : (val < 97 ? 55 : 87));
         }
         public static string GetInternetDocument(string pURL, ref string pErrorMessage, string pPostData = "")

@@ -16,13 +16,12 @@ namespace Ixnezo
 
         public void SerializeEmployee(Employee pEmployee, ref string pErrorMessage)
         {
-            Employee SerializeObject = pEmployee;
             using (Stream stream = File.Open(mcFileName, FileMode.Create))
             {
                 DataContractSerializer serializer = new DataContractSerializer(typeof(Employee));
                 try
                 {
-                    serializer.WriteObject(stream, SerializeObject);
+                    serializer.WriteObject(stream, pEmployee);
                 }
                 catch (Exception ex)
                 {

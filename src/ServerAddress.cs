@@ -5,7 +5,7 @@ namespace Ixnezo
         private int mServerID;
         private string mAddress = "";
         private string mKey = "";
-        private bool lWebRequestFailed = false;
+        private bool mWebRequestFailed = false;
         public EncryptionClass Encryption;
 
         public ServerAddress(int pServerID,string pServerAddressInitString)
@@ -20,12 +20,12 @@ namespace Ixnezo
 
         public void SetWebRequestFailed(bool val)
         {
-            lWebRequestFailed = val;
+            mWebRequestFailed = val;
         }
 
         public bool GetWebRequestFailed()
         {
-            return lWebRequestFailed;
+            return mWebRequestFailed;
         }
 
         public int ServerID()

@@ -87,8 +87,7 @@ namespace Ixnezo
                         lServerID = 0;
                     }
                 }
-                ServerAddress SenderInfo = await WebService.Instance.RetrieveServerAdressForID(lServerID, GetAppIdentifier());
-                lSender = SenderInfo;
+                lSender = await WebService.Instance.RetrieveServerAdressForID(lServerID, GetAppIdentifier());
                 return CreateCardProfileURLfromGUID(lSender, DecryptedGuid(lGUID));
             }
             else
@@ -142,10 +141,9 @@ namespace Ixnezo
         public string DecryptedGuid(string pCode)
         {
             string lAns = "";
-            string lStr = pCode;
-            for (int i = 0; i < lStr.Length; i++)
+            for (int i = 0; i < pCode.Length; i++)
             {
-                char lChar = lStr[i];
+                char lChar = pCode[i];
                 lAns = lAns + ((char)(lChar ^ 113)).ToString();
             }
             return lAns;
@@ -153,8 +151,7 @@ namespace Ixnezo
 
         public string GuidFromDecryptedUrl(string pUrl)
         {
-            string lGUID = Globals.ReadTag(pUrl, "g=", "&");
-            return lGUID;
+            return Globals.ReadTag(pUrl, "g=", "&");
         }
 
         public async Task<bool> DisonnectEmployeeFromPhone(string DeviceID,string OSInfo, string Platform)
@@ -173,8 +170,7 @@ namespace Ixnezo
         {
             string OSInfo = AndroidSystemManager.OSInfo();
             string lDeviceID = AndroidSystemManager.Instance.GetAppIdentifier();
-            bool SendFeedbackResult = await WebService.Instance.SendFeedback(FeedbackScore, lDeviceID, OSInfo,"Android");
-            return (SendFeedbackResult);
+            return await WebService.Instance.SendFeedback(FeedbackScore, lDeviceID, OSInfo,"Android");
         }
 
         public bool EmployeeIsRegistered()
@@ -357,9 +353,9 @@ namespace Ixnezo
                 if (string.IsNullOrEmpty(result))
                 {
                     string hashed = Globals.Sha256(Java.Util.UUID.RandomUUID().ToString());
-                    Android.Content.ISharedPreferencesEditor mpreferencesEditor = mAndroidPreferencesStore.Edit();
-                    mpreferencesEditor.PutString(GUID_SETTING_KEY, hashed);//save newly generated guid for the life of the app
-                    mpreferencesEditor.Commit();
+                    Android.Content.ISharedPreferencesEditor lPreferencesEditor = mAndroidPreferencesStore.Edit();
+                    lPreferencesEditor.PutString(GUID_SETTING_KEY, hashed);//save newly generated guid for the life of the app
+                    lPreferencesEditor.Commit();
                     return hashed;
                 }
                 else

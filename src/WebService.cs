@@ -321,7 +321,7 @@ namespace Ixnezo
 					pURL += "&ServerID=" + Droid.logic.AndroidSystemManager.Instance.RetrieveSavedServerID();
 				}
 				pURL += "&AppVersion=" + GetAppVersion();
-				WebRequest lWebRequest = WebRequest.Create(new Uri(pURL)) as HttpWebRequest;
+				WebRequest lWebRequest = WebRequest.Create(new Uri(pURL));
 				lWebRequest.Timeout = pTimeoutMs;
 				lWebRequest.Method = "GET";
 
@@ -332,8 +332,7 @@ namespace Ixnezo
 
 				using (StreamReader lStreamReader = new StreamReader(lStream))
 				{
-					string _oResult = await lStreamReader.ReadToEndAsync();
-					lResultContent = _oResult;
+					lResultContent = await lStreamReader.ReadToEndAsync();
 				}
 				if (mServerAddress != null)
 				{
@@ -372,8 +371,7 @@ namespace Ixnezo
 
         private string GetAppVersion()
         {
-            var lResult = DependencyService.Get<IAppVersion>().GetVersion();
-            return lResult;
+            return DependencyService.Get<IAppVersion>().GetVersion();
         }
 		public Models.Event ReceivedEventData()
         {
@@ -403,9 +401,8 @@ namespace Ixnezo
 			//Ixnezo NFC taginitialisation codes are in the format IXNEZO:serverID:cardnumber
 			if (CardData.Contains(":IXNEZO:") && CardData.IndexOf(':', 8) >= 0)
             {
-				var lTemp = CardData;
 				//Remove 'IXNEZO:'
-				lTemp = lTemp.Remove(0, 8);
+				var lTemp = CardData.Remove(0, 8);
 
 				//Find first instance of a ':'
 				var index = lTemp.IndexOf(':');
@@ -475,8 +472,7 @@ namespace Ixnezo
 									}
 									if ((lCardScannedResult.URL != "") && (!lCardScannedResult.URL.Contains("&kx=")))
 									{
-										string AppID = "";
-										AppID = Droid.logic.AndroidSystemManager.Instance.GetAppIdentifier();
+										string AppID = Droid.logic.AndroidSystemManager.Instance.GetAppIdentifier();
 
 										lCardScannedResult.URL = lCardScannedResult.URL + "&DeviceID=" + AppID + "&kx=" + Globals.HMAC_SHA256("<URL_SIGNING_KEY>", Globals.HMAC_SHA256(Globals.ReadTag(lCardScannedResult.URL, "&G=", "&") + AppID, LastUsedServerAddress().Key()));
 									}

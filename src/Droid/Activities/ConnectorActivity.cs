@@ -16,7 +16,6 @@ namespace Ixnezo.Droid.Activities
         {
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.connector_layout);
-            var passID = Intent.GetStringExtra("URL");
             var btnQR = FindViewById<Button>(Resource.Id.btnQRCode);
             btnQR.Click += (e, s) =>
             {

@@ -115,33 +115,33 @@ namespace Ixnezo.Droid.Activities
             numberOfWrongPermissionTrials++;
 
             bool lAllPermissionsGranted = true;
-            int lEmptyIndex = 0;
-            // The array is sized for the three permissions checked below. lEmptyIndex counts how
+            int lMissingCount = 0;
+            // The array is sized for the three permissions checked below. lMissingCount counts how
             // many are missing, and the copy trims the array to that length.
-            string[] lEmptyPermissions = new string[3];
-            if(CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage) != (int)Android.Content.PM.Permission.Granted)
+            string[] lMissingPermissions = new string[3];
+            if(CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage) != Android.Content.PM.Permission.Granted)
             {
-                lEmptyPermissions[lEmptyIndex] = Android.Manifest.Permission.WriteExternalStorage;
-                lEmptyIndex++;
+                lMissingPermissions[lMissingCount] = Android.Manifest.Permission.WriteExternalStorage;
+                lMissingCount++;
                 lAllPermissionsGranted = false;
             }
-            if(CheckSelfPermission(Android.Manifest.Permission.ReadExternalStorage) != (int)Android.Content.PM.Permission.Granted)
+            if(CheckSelfPermission(Android.Manifest.Permission.ReadExternalStorage) != Android.Content.PM.Permission.Granted)
             {
-                lEmptyPermissions[lEmptyIndex] = Android.Manifest.Permission.ReadExternalStorage;
-                lEmptyIndex++;
+                lMissingPermissions[lMissingCount] = Android.Manifest.Permission.ReadExternalStorage;
+                lMissingCount++;
                 lAllPermissionsGranted = false;
             }
-            if(CheckSelfPermission(Android.Manifest.Permission.Camera) != (int)Android.Content.PM.Permission.Granted)
+            if(CheckSelfPermission(Android.Manifest.Permission.Camera) != Android.Content.PM.Permission.Granted)
             {
-                lEmptyPermissions[lEmptyIndex] = Android.Manifest.Permission.Camera;
-                lEmptyIndex++;
+                lMissingPermissions[lMissingCount] = Android.Manifest.Permission.Camera;
+                lMissingCount++;
                 lAllPermissionsGranted = false;
             }
 
-            string[] lPermissions = new string[lEmptyIndex];
-            for (int i = 0; i < lEmptyIndex; i++)
+            string[] lPermissions = new string[lMissingCount];
+            for (int i = 0; i < lMissingCount; i++)
             {
-                lPermissions[i] = lEmptyPermissions[i];
+                lPermissions[i] = lMissingPermissions[i];
             }
             
             if(!lAllPermissionsGranted)

@@ -29,10 +29,10 @@ namespace Ixnezo.Droid.Activities
         /// selection of any tab counts as a change.
         /// </summary>
         public static int mCurrentTabIndex = -1;
-        private const int PROFILE_TAB_INDEX = 0;
-        private const int CARD_TAB_INDEX = 1;
-        private const int SCAN_TAB_INDEX = 2;
-        private const int SETTINGS_TAB_INDEX = 3;
+        public const int PROFILE_TAB_INDEX = 0;
+        public const int CARD_TAB_INDEX = 1;
+        public const int SCAN_TAB_INDEX = 2;
+        public const int SETTINGS_TAB_INDEX = 3;
 
         private VisionFragment scanFragment;
         private WebFragment webFragment;
@@ -399,8 +399,7 @@ namespace Ixnezo.Droid.Activities
             // The name comes from the current time in Unix milliseconds, for example
             // IMG_1700000000000.jpg. Two calls within the same millisecond give the same name.
             string imageFileName = string.Format("IMG_{0}.jpg", new DateTimeOffset(DateTime.UtcNow).ToUnixTimeMilliseconds());
-            Java.IO.File image = new Java.IO.File(file, imageFileName);
-            return image;
+            return new Java.IO.File(file, imageFileName);
         }
 
         public void OnTabReSelected(int position)

@@ -432,11 +432,11 @@ namespace Ixnezo.Droid.Fragments
 
 			if (bigEnough.Count > 0)
 			{
-				return (Size)Collections.Min(bigEnough, (Java.Util.IComparator)new logic.CompareSizesByArea());
+				return (Size)Collections.Min(bigEnough, new logic.CompareSizesByArea());
 			}
 			else if (smallEnough.Count > 0)
 			{
-				return (Size)Collections.Max(smallEnough, (Java.Util.IComparator)new logic.CompareSizesByArea());
+				return (Size)Collections.Max(smallEnough, new logic.CompareSizesByArea());
 			}
 			else
 			{
@@ -536,9 +536,9 @@ namespace Ixnezo.Droid.Fragments
 			RectF bufferRect = new RectF(0, 0, mPreviewSize.Width, mPreviewSize.Height);
 			float centerX = viewRect.CenterX();
 			float centerY = viewRect.CenterY();
-			// Rotation values 1 and 3 are 90 and 270 degrees; the buffer is fitted to the view and
-			// turned back by -90 or +90 degrees.
-			if (1 == rotation || 3 == rotation)
+			// At 90 and 270 degrees the buffer is fitted to the view and turned back by -90 or +90
+			// degrees.
+			if ((int)SurfaceOrientation.Rotation90 == rotation || (int)SurfaceOrientation.Rotation270 == rotation)
 			{
 				bufferRect.Offset(centerX - bufferRect.CenterX(), centerY - bufferRect.CenterY());
 				matrix.SetRectToRect(viewRect, bufferRect, Matrix.ScaleToFit.Fill);
@@ -550,7 +550,7 @@ namespace Ixnezo.Droid.Fragments
 				matrix.PostScale(scale, scale, centerX, centerY);
 				matrix.PostRotate(90 * (rotation - 2), centerX, centerY);
 			}
-			else if (2 == rotation)
+			else if ((int)SurfaceOrientation.Rotation180 == rotation)
 			{
 				matrix.PostRotate(180, centerX, centerY);
 			}

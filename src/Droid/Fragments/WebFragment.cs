@@ -140,12 +140,12 @@ namespace Ixnezo.Droid.Fragments
                 logic.AndroidSystemManager.Instance.GotoIntroActivity(this.parent.Activity);
                 return true;
             }
-            else if (url.Contains(":IXNEZO:") && Activities.MainActivity.mCurrentTabIndex == 3)
+            else if (url.Contains(":IXNEZO:") && Activities.MainActivity.mCurrentTabIndex == Activities.MainActivity.SETTINGS_TAB_INDEX)
             {
-                string s = Globals.GetStringPartX(url, ":IXNEZO:");
+                string urlPrefix = Globals.GetStringPartX(url, ":IXNEZO:");
                 // Removes the part returned by GetStringPartX from the URL before it goes to the
                 // scan decision.
-                url = url.Replace(s, "");
+                url = url.Replace(urlPrefix, "");
                 parent.progressBar.Visibility = ViewStates.Gone;
                 logic.AndroidSystemManager.Instance.QRScanResultDecision(parent.Activity, url);
                 return true;
@@ -167,18 +167,18 @@ namespace Ixnezo.Droid.Fragments
             else if (url.ToLower().StartsWith("https://external/") || url.ToLower().StartsWith("http://external/"))
             {
                 parent.progressBar.Visibility = ViewStates.Gone;
-                var tmpStr = "";
+                var externalUrl = "";
                 if (url.ToLower().StartsWith("https://external/"))
                 {
-                    tmpStr = url.Substring("https://external/".Length);
+                    externalUrl = url.Substring("https://external/".Length);
                 }
                 else
                 {
-                    tmpStr = url.Substring("http://external/".Length);
+                    externalUrl = url.Substring("http://external/".Length);
                 }
                 var i = new Intent(Intent.ActionView);
                 i.AddCategory(Intent.CategoryBrowsable);
-                i.SetData(Android.Net.Uri.Parse(tmpStr));
+                i.SetData(Android.Net.Uri.Parse(externalUrl));
                 parent.Activity.StartActivity(i);
                 return true;
             }

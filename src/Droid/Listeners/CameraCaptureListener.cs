@@ -35,16 +35,17 @@ namespace Ixnezo.Droid.Listeners
         {
             switch (owner.mState)
             {
-                // State 1 moves to 2 when auto-exposure reports Precapture or FlashRequired, or
-                // when the result carries no AE state at all. Other states are left unchanged.
-                case 1: {
+                // Waiting for precapture moves on to waiting for non-precapture when auto-exposure
+                // reports Precapture or FlashRequired, or when the result carries no AE state at
+                // all. Other states are left unchanged.
+                case VisionFragment.STATE_WAITING_PRECAPTURE: {
 
                     var aeState = (Java.Lang.Integer)result.Get(CaptureResult.ControlAeState);
                     if (aeState == null ||
                         aeState.IntValue() == (int)ControlAEState.Precapture ||
                         aeState.IntValue() == (int)ControlAEState.FlashRequired)
                     {
-                        owner.mState = 2;
+                        owner.mState = VisionFragment.STATE_WAITING_NON_PRECAPTURE;
                     }
 
                     break;

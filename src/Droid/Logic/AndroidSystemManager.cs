@@ -63,9 +63,7 @@ namespace Ixnezo.Droid.logic
 
         public async Task<CheckDeviceRegisteredResult> CheckDeviceRegistered()
         {
-            var result = await WebService.Instance.CheckDeviceRegistered(GetAppIdentifier(), OSInfo(), "Android",DeviceInfo(), GetNotificationSetting(), GetAppBadgeSetting(), GetPushNotificationID());
-
-            return result;
+            return await WebService.Instance.CheckDeviceRegistered(GetAppIdentifier(), OSInfo(), "Android",DeviceInfo(), GetNotificationSetting(), GetAppBadgeSetting(), GetPushNotificationID());
         }
 
         public static string OSInfo()
@@ -105,8 +103,7 @@ namespace Ixnezo.Droid.logic
 
         public string GetPushNotificationID()
         {
-            var token = mAndroidPreferencesStore.GetString(FCM_NOTIFICATION_TOKEN, "");
-            return token;
+            return mAndroidPreferencesStore.GetString(FCM_NOTIFICATION_TOKEN, "");
         }
 
         /// <summary>
@@ -115,8 +112,8 @@ namespace Ixnezo.Droid.logic
         /// </summary>
         public async void SetPushNotificationID(string token)
         {
-            var serialnumber = GetAppIdentifier();
-            await WebService.Instance.NotifyNotificationIDChangedForDevice(token, serialnumber);
+            var deviceID = GetAppIdentifier();
+            await WebService.Instance.NotifyNotificationIDChangedForDevice(token, deviceID);
             var Preferences = mAndroidPreferencesStore.Edit();
             Preferences.PutString(FCM_NOTIFICATION_TOKEN, token);
             Preferences.Commit();
@@ -162,22 +159,18 @@ namespace Ixnezo.Droid.logic
         {
             if (ToggleSetting)
             {
-                var isaved = await UpdateNotificationSetting(!GetNotificationSetting(), GetAppIdentifier());
-                return isaved;
+                return await UpdateNotificationSetting(!GetNotificationSetting(), GetAppIdentifier());
             }
-            var problem = await UpdateNotificationSetting(NewValue, GetAppIdentifier());
-            return problem;
+            return await UpdateNotificationSetting(NewValue, GetAppIdentifier());
         }
 
         public async Task<bool> SendAppBadgeSettingToServer(bool NewValue, bool ToggleSetting = false)
         {
             if (ToggleSetting)
             {
-                var isaved = await UpdateAppBadgeSetting(!GetAppBadgeSetting(), GetAppIdentifier());
-                return isaved;
+                return await UpdateAppBadgeSetting(!GetAppBadgeSetting(), GetAppIdentifier());
             }
-            var problem = await UpdateAppBadgeSetting(NewValue, GetAppIdentifier());
-            return problem;
+            return await UpdateAppBadgeSetting(NewValue, GetAppIdentifier());
         }
 
         /// <summary>
@@ -315,13 +308,11 @@ namespace Ixnezo.Droid.logic
 
         public void GotoIntroActivity(Activity pThis)
         {
-            var lActivity = pThis;
-
-            var intent = new Intent(lActivity, typeof(IntroActivity));
+            var intent = new Intent(pThis, typeof(IntroActivity));
             // ClearTask with NewTask empties the back stack, so the intro becomes the only
             // activity.
             intent.AddFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
-            lActivity.StartActivity(intent);
+            pThis.StartActivity(intent);
 
             pThis.Finish();
         }
@@ -398,7 +389,7 @@ namespace Ixnezo.Droid.logic
                         case "GoToEvent":
                             // The registration flag is passed as pTemporaryEvent, so a registered
                             // employee gets an event view that does not save the event server.
-                            this.GotoEventView(pActivity, WebService.Instance.ReceivedEventData(), this.EmployeeIsRegistered(), true); ;
+                            this.GotoEventView(pActivity, WebService.Instance.ReceivedEventData(), this.EmployeeIsRegistered(), true);
                             break;
                         case "GoToConnector":
                             this.OpenCheckEmail(pActivity, pScannedQRcode, lCardScannedResult.Message, lCardScannedResult.Label, lCardScannedResult.EmailValidationSkipped);
@@ -411,16 +402,14 @@ namespace Ixnezo.Droid.logic
                         case "Restart":
                             {
                                 pActivity.Finish();
-                                var lActivity = pActivity;
-                                var intent = new Intent(lActivity, typeof(IntroActivity));
-                                lActivity.StartActivity(intent);
+                                var intent = new Intent(pActivity, typeof(IntroActivity));
+                                pActivity.StartActivity(intent);
                             }
                             break;
                         case "Exit":
                             {
-                                var lActivity = pActivity;
-                                var intent = new Intent(lActivity, typeof(IntroActivity));
-                                lActivity.StartActivity(intent);
+                                var intent = new Intent(pActivity, typeof(IntroActivity));
+                                pActivity.StartActivity(intent);
                                 pActivity.Finish();
                                 ServerLog("AndroidSystemManager:QRScanResultDecision:Action=Exit");
                             }

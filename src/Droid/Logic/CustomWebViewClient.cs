@@ -115,10 +115,10 @@ namespace Ixnezo.Droid.logic
             // Links with the scan marker count as scans only on the first tab. The part from
             // GetStringPartX is removed, and the rest takes the same decision path as a scanned
             // code.
-            if( url.Contains(":IXNEZO:") && MainActivity.mCurrentTabIndex == 0 )
+            if( url.Contains(":IXNEZO:") && MainActivity.mCurrentTabIndex == MainActivity.PROFILE_TAB_INDEX )
             {
-                var newValue = Globals.GetStringPartX( url, ":IXNEZO:", false);
-                url = url.Replace(newValue, "");
+                var urlPrefix = Globals.GetStringPartX( url, ":IXNEZO:", false);
+                url = url.Replace(urlPrefix, "");
                 AndroidSystemManager.Instance.QRScanResultDecision(mActivity, url);
 
                 return true;

@@ -1,9 +1,8 @@
 using Android.App;
 using Android.Util;
 using Firebase.Messaging;
-using Ixnezo.Droid.logic;
 
-namespace Ixnezo.Droid.Logic
+namespace Ixnezo.Droid.logic
 {
     /// <summary>
     /// Any push message is turned into a synthetic scan code for the last used server, so it
@@ -25,10 +24,10 @@ namespace Ixnezo.Droid.Logic
 
         public override void OnMessageReceived(RemoteMessage message)
         {
-            var sl = AndroidSystemManager.Instance.GetWebService().LastUsedServerAddress().ServerID();
-            var newValue = $":IXNEZO:{sl}:NOTIFICATION";
+            var serverID = AndroidSystemManager.Instance.GetWebService().LastUsedServerAddress().ServerID();
+            var fakeQr = $":IXNEZO:{serverID}:NOTIFICATION";
             var activity = AndroidSystemManager.Instance.CurrentActivty;
-            AndroidSystemManager.Instance.HandleScanResult(newValue, activity);
+            AndroidSystemManager.Instance.HandleScanResult(fakeQr, activity);
         }
     }
 }
