@@ -14,7 +14,7 @@ namespace Ixnezo.Tests
 
         async Task Connect() => Assert.NotNull(await WebService.Instance.RetrieveServerAdressForID(0, DeviceId));
 
-        // Job 23: the lookup and the requests after it go encrypted, and both sides read each other.
+        // The lookup and the requests after it go encrypted, and both sides read each other.
         [Fact]
         public async Task ServerTrafficIsEncryptedBothWays()
         {
@@ -29,7 +29,7 @@ namespace Ixnezo.Tests
             Assert.Contains(Server.Lines, l => l.Contains("CheckDeviceRegistered device") && l.EndsWith("(encrypted)"));
         }
 
-        // Job 19: settings and card calls of SystemManager and AndroidSystemManager.
+        // Settings and card calls of SystemManager and AndroidSystemManager.
         [Fact]
         public async Task SettingsAndCardCalls()
         {
@@ -66,7 +66,7 @@ namespace Ixnezo.Tests
             Assert.Equal((255, 128, 0), (lColor.R, lColor.G, lColor.B));
         }
 
-        // Job 20: web service calls answered from the server's state.
+        // Web service calls answered from the server's state.
         [Fact]
         public async Task WebServiceCalls()
         {

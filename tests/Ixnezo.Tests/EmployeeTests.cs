@@ -4,7 +4,7 @@ namespace Ixnezo.Tests
 {
     public class EmployeeTests
     {
-        // Job 22: the PIN is checked, changed only after a valid check, saved, loaded and removed.
+        // The PIN is checked, changed only after a valid check, saved, loaded and removed.
         [Fact]
         public void PinIsCheckedChangedSavedLoadedAndRemoved()
         {

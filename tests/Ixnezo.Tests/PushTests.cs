@@ -8,7 +8,7 @@ namespace Ixnezo.Tests
     {
         public PushTests(PhoneFixture pFixture) : base(pFixture) { }
 
-        // Job 15: the push token is kept on the phone and sent to the server, also when it is renewed.
+        // The push token is kept on the phone and sent to the server, also when it is renewed.
         [Fact]
         public void PushTokenIsKeptAndSent()
         {
@@ -23,7 +23,7 @@ namespace Ixnezo.Tests
             Assert.Equal(App.GetPushNotificationID(), ServerDevice.PushId);
         }
 
-        // Job 16: a push message is handled as the notification code, with the app open or closed.
+        // A push message is handled as the notification code, with the app open or closed.
         [Fact]
         public void PushMessageIsHandledAsTheNotificationCode()
         {
@@ -48,7 +48,7 @@ namespace Ixnezo.Tests
             WaitLine("Toast: Er zijn geen nieuwe berichten");
         }
 
-        // Job 17: an ixnezoapp: link starts the app and is handled as a scan.
+        // An ixnezoapp: link starts the app and is handled as a scan.
         [Fact]
         public void AppLinkIsHandledAsAScan()
         {
@@ -58,7 +58,7 @@ namespace Ixnezo.Tests
             Wait(() => Phone.View<Android.Widget.TextView>("topTextView")?.Text == "Zomerfeest", "event scanner");
         }
 
-        // Job 18: a local notification is shown and its tap opens the profile view.
+        // A local notification is shown and its tap opens the profile view.
         [Fact]
         public void LocalNotificationOpensTheProfileView()
         {

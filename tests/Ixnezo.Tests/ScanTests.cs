@@ -26,7 +26,7 @@ namespace Ixnezo.Tests
             Wait(() => Phone.Top is ScanActivity && Phone.View<TextView>("topTextView")?.Text == "Zomerfeest", "event scanner");
         }
 
-        // Job 4: a card in the card scanner opens the holder's profile with the check-in sound.
+        // A card in the card scanner opens the holder's profile with the check-in sound.
         [Fact]
         public void CardScanOpensTheHoldersProfile()
         {
@@ -44,7 +44,7 @@ namespace Ixnezo.Tests
             Assert.Contains(Server.Lines, l => l.Contains("CardScanned"));
         }
 
-        // Job 5: a code that isn't one gives the error sound and toast, once within 5 s.
+        // A code that isn't one gives the error sound and toast, once within 5 s.
         [Fact]
         public void UnknownTextIsRefusedOnce()
         {
@@ -56,7 +56,7 @@ namespace Ixnezo.Tests
             Assert.Equal(1, Count("Sound: Error"));
         }
 
-        // Job 6: linking a card through the mail, its confirm and deny links, and a card without e-mail.
+        // Linking a card through the mail, its confirm and deny links, and a card without e-mail.
         [Fact]
         public async Task LinkCardThroughTheMail()
         {
@@ -104,7 +104,7 @@ namespace Ixnezo.Tests
             WaitScreen<VerificationConfirmationActivity>();
         }
 
-        // Job 7: an event's code opens the event scanner, whose info button opens the info page.
+        // An event's code opens the event scanner, whose info button opens the info page.
         [Fact]
         public void EventCodeOpensTheEventScanner()
         {
@@ -116,7 +116,7 @@ namespace Ixnezo.Tests
             WaitLine("Page: " + Server.BaseUrl + "/Info?Event=EV1 | Zomerfeest");
         }
 
-        // Job 8: check in, check out, a holder not allowed, and the exit code.
+        // Check in, check out, a holder not allowed, and the exit code.
         [Fact]
         public void CheckInAndOutAtAnEvent()
         {
@@ -137,7 +137,7 @@ namespace Ixnezo.Tests
             Assert.Equal("Uninitialised", ServerDevice.Mode);
         }
 
-        // Job 9: the server's refusals: its message, or the scan error text for a wrong hash.
+        // The server's refusals: its message, or the scan error text for a wrong hash.
         [Fact]
         public void ServerRefusalsAreShown()
         {

@@ -9,7 +9,7 @@ namespace Ixnezo.Tests
     {
         public StartTests(PhoneFixture pFixture) : base(pFixture) { }
 
-        // Job 1: the app asks the server and routes by the device's registration.
+        // The app asks the server and routes by the device's registration.
         [Theory]
         [InlineData("Uninitialised")]
         [InlineData("Personal")]
@@ -44,7 +44,7 @@ namespace Ixnezo.Tests
             Assert.Contains(Server.Lines, l => l.Contains("CheckDeviceRegistered"));
         }
 
-        // Job 1: without a server the start shows the error and tries again on the button.
+        // Without a server the start shows the error and tries again on the button.
         [Fact]
         public void StartWithoutServerShowsErrorAndTriesAgain()
         {
@@ -63,7 +63,7 @@ namespace Ixnezo.Tests
             WaitScreen<ConnectorActivity>();
         }
 
-        // Job 2: refused permissions end in the permissions error and the try-again button.
+        // Refused permissions end in the permissions error and the try-again button.
         [Fact]
         public void RefusedPermissionsShowTheError()
         {
@@ -83,7 +83,7 @@ namespace Ixnezo.Tests
             Assert.DoesNotContain(Server.Lines, l => l.Contains("CheckDeviceRegistered"));
         }
 
-        // Job 3: the connector screen's three buttons.
+        // The connector screen's three buttons.
         [Fact]
         public void ConnectorButtonsOpenScannersAndInfo()
         {
@@ -104,7 +104,7 @@ namespace Ixnezo.Tests
             WaitLine("Page: " + Strings.URLs.AppInfoURL);
         }
 
-        // Job 21: offline gives a toast and true, online false.
+        // Offline gives a toast and true, online false.
         [Fact]
         public void ConnectivityCheck()
         {

@@ -19,7 +19,7 @@ namespace Ixnezo.Tests
             Wait(() => PageText.StartsWith("Paspoort van Anna de Vries"), "profile page");
         }
 
-        // Job 10: the profile view's four tabs, the settings part, reselect and back.
+        // The profile view's four tabs, the settings part, reselect and back.
         [Fact]
         public void ProfileViewTabs()
         {
@@ -47,7 +47,7 @@ namespace Ixnezo.Tests
             WaitLine("App closed");
         }
 
-        // Job 11: links in the tabs' pages and in the in-app browser.
+        // Links in the tabs' pages and in the in-app browser.
         [Fact]
         public void LinksInTheAppsPages()
         {
@@ -77,7 +77,7 @@ namespace Ixnezo.Tests
             WaitScreen<ScanActivity>();
         }
 
-        // Job 12: the in-app browser: back asks on a page that says CONFIRMCLOSE, CLOSEFORM closes it.
+        // The in-app browser: back asks on a page that says CONFIRMCLOSE, CLOSEFORM closes it.
         [Fact]
         public void InAppBrowserClosing()
         {
@@ -100,7 +100,7 @@ namespace Ixnezo.Tests
             WaitScreen<ConnectorActivity>();
         }
 
-        // Job 13: a logon page in a tab loads the start page again.
+        // A logon page in a tab loads the start page again.
         [Fact]
         public void LogonPageReloadsTheStartPage()
         {
@@ -111,7 +111,7 @@ namespace Ixnezo.Tests
             Wait(() => Count("Page: " + App.GetEmployeeUrl()) == lLoads + 1, "start page again");
         }
 
-        // Job 14: a page asks for a file: chooser, with the camera for images; picked or cancelled.
+        // A page asks for a file: chooser, with the camera for images; picked or cancelled.
         [Fact]
         public void FileUploadFromAPage()
         {
