@@ -366,6 +366,7 @@ namespace Android.App
     {
         internal Android.Views.View mContentView;
         internal bool mResumed, mFinished;
+        internal int mStartNumber;
         internal int mThemeId;
 
         public Intent Intent { get; set; }
@@ -400,7 +401,7 @@ namespace Android.App
 
         public void StartActivityForResult(Intent pIntent, int pRequestCode) => Device.Current.StartActivity(this, pIntent, pRequestCode);
         public void Finish() => Device.Current.Finish(this);
-        public void FinishAffinity() => Device.Current.FinishAffinity();
+        public void FinishAffinity() => Device.Current.FinishAffinity(this);
         public void RunOnUiThread(Action pAction) => Device.Current.RunOnUiThread(pAction);
         public bool IsFinishing => mFinished;
     }

@@ -48,6 +48,7 @@ namespace Android.StandIn
         KeyValuePair<Activity, int>? mPicker;
         Firebase.Messaging.FirebaseMessagingService mMessagingService;
         string mScene;
+        int mStarted;
         Android.Graphics.Bitmap mSceneFrame;
 
         public AppManifest Manifest { get; } = new AppManifest();
@@ -319,6 +320,7 @@ namespace Android.StandIn
             }
             var lActivity = (Activity)Activator.CreateInstance(pIntent.Component);
             lActivity.Intent = pIntent;
+            lActivity.mStartNumber = ++mStarted;
             if (pRequestCode >= 0 && pCaller != null)
             {
                 mCallers[lActivity] = new KeyValuePair<Activity, int>(pCaller, pRequestCode);
@@ -352,11 +354,11 @@ namespace Android.StandIn
             Post(() => FinishNow(pActivity, true));
         }
 
-        public void FinishAffinity()
+        /// <summary>Finishes the calling activity and the ones started before it; one started after it stays.</summary>
+        public void FinishAffinity(Activity pActivity)
         {
-            var lAll = mStack.ToList();
-            lAll.ForEach(a => a.mFinished = true);
-            Post(() => Enumerable.Reverse(lAll).ToList().ForEach(a => FinishNow(a, false)));
+            pActivity.mFinished = true;
+            Post(() => mStack.Where(a => a.mStartNumber <= pActivity.mStartNumber).Reverse().ToList().ForEach(a => FinishNow(a, false)));
         }
 
         void FinishNow(Activity pActivity, bool pResumeBelow, bool pCloseApp = true)

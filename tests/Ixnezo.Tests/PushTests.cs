@@ -48,7 +48,7 @@ namespace Ixnezo.Tests
             WaitLine("Toast: Er zijn geen nieuwe berichten");
         }
 
-        // An ixnezoapp: link starts the app and is handled as a scan.
+        // An ixnezoapp: link starts the app and is handled as a scan, also at an event.
         [Fact]
         public void AppLinkIsHandledAsAScan()
         {
@@ -56,6 +56,14 @@ namespace Ixnezo.Tests
             Run("open ixnezoapp://:IXNEZO:0:ZOMERFEEST");
             WaitScreen<ScanActivity>();
             Wait(() => Phone.View<Android.Widget.TextView>("topTextView")?.Text == "Zomerfeest", "event scanner");
+
+            // At the event, a holder's link checks in; the event scanner it opens stays and the app stays open.
+            var lClosed = Count("App closed");
+            Run("open ixnezoapp://" + CardCode(Anna));
+            WaitLine("Toast: Welkom op het zomerfeest!");
+            Run("screen");
+            Assert.True(Phone.Top is ScanActivity && Phone.View<Android.Widget.TextView>("topTextView").Text == "Zomerfeest");
+            Assert.Equal(lClosed, Count("App closed"));
         }
 
         // A local notification is shown and its tap opens the profile view.
